@@ -1,0 +1,9 @@
+namespace ZENRERO.ViewModels
+{
+    /// <summary>
+    /// Represents a view model for plan sup page.
+    /// </summary>
+    public class PlanSupPageModel : BaseViewModel
+    {
+    }
+}
