@@ -69,14 +69,14 @@ public static class Program
                                 int finalX = X + dX + x;
                                 int finalY = Y + dY + y;
 
-                                // A clipped pixel is skipped before its two index bits are shifted
-                                // out, so the remaining pixels of the block read earlier bits.
+                                // A clipped pixel still shifts out its two index bits before it is
+                                // skipped, so the remaining pixels of the block read their own bits.
+                                uint pixelDXT1 = 0x3 & index;
+                                index >>= 2;
                                 if (finalX >= width || finalY >= height)
                                 {
                                     continue;
                                 }
-                                uint pixelDXT1 = 0x3 & index;
-                                index >>= 2;
                                 System.Drawing.Color pixelColor;
 
                                 switch (pixelDXT1)
