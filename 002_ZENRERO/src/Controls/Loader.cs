@@ -1,5 +1,4 @@
 using Lottie.Forms;
-using ZENRERO.Globals;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

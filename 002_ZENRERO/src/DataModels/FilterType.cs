@@ -9,5 +9,6 @@ namespace ZENRERO.DataModels
     {
         ListSelector,
         SearchCode,
+        Standart = ListSelector,
     }
 }

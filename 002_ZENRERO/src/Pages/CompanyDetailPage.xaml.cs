@@ -1,7 +1,6 @@
 #region Using Directives
 
 using System.Linq;
-using ZENRERO.Models.API;
 using ZENRERO.Models.DataObjects;
 using ZENRERO.Resources;
 using ZENRERO.ViewModels;

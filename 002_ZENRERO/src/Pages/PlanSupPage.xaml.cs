@@ -1,5 +1,4 @@
 using FreshMvvm;
-using ZENRERO.PageModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

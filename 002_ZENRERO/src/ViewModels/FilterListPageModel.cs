@@ -1,7 +1,5 @@
 using FreshMvvm;
-using Microsoft.Identity.Client;
 using ZENRERO.DataModels;
-using ZENRERO.DataStore.EasyMobile.Abstraction;
 using ZENRERO.Models.DataObjects;
 using System;
 using System.Collections.Generic;

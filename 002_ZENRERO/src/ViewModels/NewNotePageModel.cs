@@ -1,5 +1,4 @@
 using System;
-using ZENRERO.AppSystem;
 using ZENRERO.Helpers;
 using ZENRERO.Models.DataObjects;
 using Xamarin.Essentials;

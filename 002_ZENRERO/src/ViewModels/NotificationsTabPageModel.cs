@@ -5,12 +5,9 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Microsoft.WindowsAzure.MobileServices;
-using ZENRERO.AppSystem;
 using ZENRERO.DataModels;
-using ZENRERO.DataModels.BaseModels;
 using ZENRERO.Helpers;
 using ZENRERO.Models.DataObjects;
-using ZENRERO.Views;
 using Xamarin.Forms;
 
 namespace ZENRERO.ViewModels

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using ZENRERO.DataStore.Abstraction;
 using ZENRERO.Models;
+using Tab = ZENRERO.Models.Tab;
 using ZENRERO.Models.DataObjects;
 using Xamarin.Forms;
 using Command = Xamarin.Forms.Command;

@@ -1,9 +1,5 @@
 using FreshMvvm;
 using ZENRERO.Controls;
-using ZENRERO.State.Controllers;
-using ZENRERO.State.Models;
-using ZENRERO.State.States;
-using ZENRERO.State.Transitions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

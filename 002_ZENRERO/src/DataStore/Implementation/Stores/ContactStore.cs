@@ -3,7 +3,6 @@ using Microsoft.WindowsAzure.MobileServices.Sync;
 using Microsoft.WindowsAzure.MobileServices.SQLiteStore;
 using ZENRERO.DataModels;
 using ZENRERO.DataStore.Abstraction.Stores;
-using ZENRERO.DataStore.Helpers;
 using ZENRERO.Helpers;
 using ZENRERO.Models.DataObjects;
 using ZENRERO.Services;

@@ -17,6 +17,6 @@ namespace ZENRERO.DataStore.Implementation.Stores
         /// <summary>
         /// Number of documents in store
         /// </summary>
-        public double count { get; set; }
+        public long count { get; set; }
     }
 }

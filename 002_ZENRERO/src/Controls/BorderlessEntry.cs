@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace ZENRERO.Controls
+{
+    /// <summary>
+    /// Entry drawn without its border; dropping the border is the platform renderer's part, so it
+    /// adds no member of its own.
+    /// </summary>
+    public class BorderlessEntry : Entry
+    {
+    }
+}
