@@ -65,6 +65,7 @@ namespace Host
         /// <summary>Runs the function on the main thread and waits for the task it returns.</summary>
         public static T Run<T>(Func<Task<T>> function)
         {
+            if (Thread.CurrentThread == mainThread) return function().GetAwaiter().GetResult();
             var done = new TaskCompletionSource<T>();
             queue.Add(async () =>
             {
