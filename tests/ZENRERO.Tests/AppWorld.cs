@@ -50,6 +50,7 @@ namespace ZENRERO.Tests
                 File.Copy(file, Path.Combine(DataFolder, Path.GetFileName(file)));
             var local = Path.Combine(root, "local");
             if (Directory.Exists(local)) Directory.Delete(local, true);
+            Directory.CreateDirectory(local);
             HostPlatform.Answer = (title, message, buttons) =>
             {
                 lock (Questions) Questions.Add(title + " " + message);
