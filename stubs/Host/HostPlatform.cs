@@ -94,6 +94,13 @@ namespace Host
         static void Show(Page page)
         {
             if (page == null) return;
+            Prepare(page);
+            page.SendAppearing();
+        }
+
+        /// <summary>Follows the page's navigation and tabs; only the page shown on top appears.</summary>
+        static void Prepare(Page page)
+        {
             if (page is NavigationPage navigation)
             {
                 navigation.Pushed += (s, e) => { Hide(navigation, e.Page); Enable(e.Page); e.Page.SendAppearing(); };
@@ -102,11 +109,11 @@ namespace Host
             }
             if (page is TabbedPage tabs)
             {
-                foreach (var child in tabs.Children) if (child != tabs.CurrentPage) Show(child);
+                foreach (var child in tabs.Children) Prepare(child);
+                tabs.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(TabbedPage.CurrentPage)) tabs.CurrentPage?.SendDisappearing(); };
                 tabs.CurrentPageChanged += (s, e) => tabs.CurrentPage.SendAppearing();
             }
             Enable(page);
-            page.SendAppearing();
         }
 
         /// <summary>Marks the page as shown by a platform, as a renderer does; its alerts wait for that.</summary>

@@ -12,10 +12,15 @@ namespace ZENRERO.DataModels
         public NotificationModel(Notification notification)
         {
             Notification = notification;
-            Tag = notification.Kind;
-            TagColor = Color.FromHex("#F5A623");
+            switch (notification.Kind)
+            {
+                case "checkin": Tag = "Check-in"; TagColor = Color.FromHex("#F5A623"); break;
+                case "contact": Tag = "Contact"; TagColor = Color.FromHex("#008489"); break;
+                case "opportunity": Tag = "Opportunité"; TagColor = Color.FromHex("#7ED321"); break;
+                default: Tag = notification.Kind; TagColor = Color.FromHex("#9B9B9B"); break;
+            }
             Content = notification.Content;
-            DateTime = notification.CreatedAt?.ToString("dd/MM/yyyy HH:mm");
+            DateTime = notification.CreatedAt?.ToLocalTime().ToString("dd/MM/yyyy HH:mm");
         }
 
         public Notification Notification { get; }

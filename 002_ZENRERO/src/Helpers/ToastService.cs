@@ -17,6 +17,7 @@ namespace ZENRERO.Helpers
         void HideLoading();
         Task<string> ShowActionSheet(string title, List<Tuple<string, string>> items, string cancel);
         Task<Contact> ShowSearchContact();
+        Task<User> ShowSearchUser();
     }
 
     /// <summary>
@@ -69,6 +70,20 @@ namespace ZENRERO.Helpers
         public async Task<Contact> ShowSearchContact()
         {
             var page = (SearchContactPage)FreshPageModelResolver.ResolvePageModel<SearchContactPageModel>();
+            var closed = new TaskCompletionSource<bool>();
+            page.Disappearing += (sender, e) => closed.TrySetResult(true);
+            await PopupNavigation.Instance.PushAsync(page);
+            await closed.Task;
+            return page.Result;
+        }
+
+        /// <summary>
+        /// Opens the user search popup and returns the user picked, or null once it closes
+        /// without a pick.
+        /// </summary>
+        public async Task<User> ShowSearchUser()
+        {
+            var page = (SearchUserPage)FreshPageModelResolver.ResolvePageModel<SearchUserPageModel>();
             var closed = new TaskCompletionSource<bool>();
             page.Disappearing += (sender, e) => closed.TrySetResult(true);
             await PopupNavigation.Instance.PushAsync(page);

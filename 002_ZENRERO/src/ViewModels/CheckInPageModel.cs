@@ -123,7 +123,8 @@ namespace ZENRERO.ViewModels
                                     ReferenceId = checkin.Id,
                                     Extra1 = Contact.LastCheckinAt.ToString(),
                                     Extra2 = checkin.CheckinTypeId,
-                                    DoneAt = null
+                                    DoneAt = null,
+                                    DatabaseInsertAt = DateTime.Now
                                 };
 
                                  await StoreManager.NoteStore.InsertAsync(note, false);

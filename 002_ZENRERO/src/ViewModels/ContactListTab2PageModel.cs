@@ -166,13 +166,12 @@ namespace ZENRERO.ViewModels
 
                     // The subscription is added once the detail page has been pushed. When that
                     // page sends back an edited contact, it replaces the entry with the same Id in
-                    // place. That contact must already be in Contacts, since IndexOf of a missing
-                    // item gives -1.
+                    // place; a contact that is not in Contacts (IndexOf gives -1) changes nothing.
                     MessagingCenter.Subscribe<ContactListDetailPageModel, Contact>(this, "ReloadContacts", (sender, arg) =>
                     {
                         var contactObj = Contacts.FirstOrDefault(c => c.Id == arg.Id);
                         var contactIndex = Contacts.IndexOf(contactObj);
-                        Contacts[contactIndex] = arg;
+                        if (contactIndex >= 0) Contacts[contactIndex] = arg;
                     });
                 });
             }
@@ -276,7 +275,7 @@ namespace ZENRERO.ViewModels
                         }
                         else
                         {
-                            await LoadData();
+                            await LoadData(null, _companySearchText);
                         }
 
                         IsRefreshing = false;
@@ -463,7 +462,7 @@ namespace ZENRERO.ViewModels
         /// <summary>
         /// Reloads both lists from the first page. The parameter Filters shadows the Filters
         /// property, so inside this method the name means the argument. A non-empty CompanySearch
-        /// is kept in _companySearchText so later pages stay within it.
+        /// is kept in _companySearchText so later pages stay within it; none clears it.
         /// </summary>
         public async Task LoadData(List<FilterCategoryModel> Filters = null, string CompanySearch = null)
         {
@@ -517,13 +516,13 @@ namespace ZENRERO.ViewModels
 
             Contacts = new ObservableCollection<Contact>(_contacts ?? new List<Contact>());
 
-            // This block runs after the contact block, so IsLoadMore ends up set from the company
-            // result.
+            // On the companies tab, IsLoadMore is set from the company result instead.
             _companies = null;
             Companies = null;
 
             if (string.IsNullOrEmpty(CompanySearch))
             {
+                _companySearchText = null;
                 _companies = await StoreManager.CompanyStore.GetItemsAsync();
                 // The company total reuses contactsCount; the contact value is no longer needed at
                 // this point.
@@ -542,11 +541,11 @@ namespace ZENRERO.ViewModels
 
                 companiesList = new List<Company>(_companies);
 
-                if (Convert.ToInt32(contactsCount) - _companies.Count() > 0)
+                if (TabIndex == 1 && Convert.ToInt32(contactsCount) - _companies.Count() > 0)
                 {
                     IsLoadMore = true;
                 }
-                else
+                else if (TabIndex == 1)
                 {
                     IsLoadMore = false;
                 }
@@ -676,8 +675,8 @@ namespace ZENRERO.ViewModels
         #region Others
 
         /// <summary>
-        /// Switching tabs clears the search text. When filters are active, it also deselects every
-        /// filter item before reloading. Choosing the current tab again reloads with the selected
+        /// Switching tabs clears the search text and reloads. When filters are active, it first
+        /// deselects every filter item. Choosing the current tab again reloads with the selected
         /// filters.
         /// </summary>
         public async Task TabSelectedChanged(Int32 index)
@@ -705,6 +704,10 @@ namespace ZENRERO.ViewModels
                     await LoadData();
 
                     IsFilterActive = false;
+                }
+                else
+                {
+                    await LoadData();
                 }
             }
             else

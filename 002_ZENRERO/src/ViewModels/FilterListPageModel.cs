@@ -52,7 +52,8 @@ namespace ZENRERO.ViewModels
                 IsLoading = true;
                 base.Init(initData);
 
-                if (initData is List<FilterCategoryModel>)
+                // An empty list (a name search that was cleared) builds the default categories.
+                if (initData is List<FilterCategoryModel> && ((List<FilterCategoryModel>)initData).Any())
                 {
                     // With more than one category passed in, the caller's list is reused as is and
                     // keeps its current selections.
@@ -290,8 +291,9 @@ namespace ZENRERO.ViewModels
 
             if (Filters != null)
             {
-                // Cross-narrowing runs only when "Suivi par" was added as the last category.
-                if(Filters.Last().CategoryName == "Suivi par")
+                // Cross-narrowing runs only when "Suivi par" was added as the last visible category
+                // (the hidden name search, when there is one, comes after it).
+                if(Filters.Last(x => x.IsVisible).CategoryName == "Suivi par")
                 {
                     if (filter.CategoryName == "Equipe de vente")
                     {
@@ -360,8 +362,8 @@ namespace ZENRERO.ViewModels
                     {
                         // The team list is narrowed only while no team category is selected. This
                         // keeps an explicit team choice from being overwritten by the coworker
-                        // choice.
-                        if(!Filters[TabLastIndexLess1].IsSelected)
+                        // choice. Without a team category (one team only) there is nothing to narrow.
+                        if(Filters[TabLastIndexLess1].CategoryName == "Equipe de vente" && !Filters[TabLastIndexLess1].IsSelected)
                         {
                             Filters[TabLastIndexLess1].CategoryItemSource.Clear();
                             List<Tuple<string, string>> collectSoucreIdAndName = new List<Tuple<string, string>>();
@@ -483,8 +485,8 @@ namespace ZENRERO.ViewModels
                                 subordinateSaleTeamTuple.Add(new Tuple<string, string>(item.Name, item.Id));
                             }
                             var indexToClean = Filters.ToList().FindIndex(x => x.CategoryName == "Equipe de vente");
-                            Filters[indexToClean -1].CategoryItemSource.Clear();
-                            Filters[indexToClean -1].AddFilterCategory(subordinateSaleTeamTuple);
+                            Filters[indexToClean].CategoryItemSource.Clear();
+                            Filters[indexToClean].AddFilterCategory(subordinateSaleTeamTuple);
                         }
                         // The coworker list is rebuilt from every distinct user across all of the
                         // current user's teams, undoing any narrowing by team.
@@ -512,8 +514,8 @@ namespace ZENRERO.ViewModels
 
 
                             var indexToCleanCoWork = Filters.ToList().FindIndex(x => x.CategoryName == "Suivi par");
-                            Filters[indexToCleanCoWork - 1].CategoryItemSource.Clear();
-                            Filters[indexToCleanCoWork - 1].AddFilterCategory(subordinateCoworkerTuple);
+                            Filters[indexToCleanCoWork].CategoryItemSource.Clear();
+                            Filters[indexToCleanCoWork].AddFilterCategory(subordinateCoworkerTuple);
                         }
                     }
                 }

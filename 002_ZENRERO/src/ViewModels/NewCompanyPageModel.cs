@@ -462,8 +462,7 @@ namespace ZENRERO.ViewModels
         }
 
         /// <summary>
-        /// Address parts are read by component type. A type missing from the result keeps the value
-        /// from an earlier pick, because the backing fields are not cleared between picks.
+        /// Address parts are read by component type. A type missing from the result stays empty.
         /// </summary>
         private async Task ExecutePickPlaceCommandAsync(PlaceLocation place)
         {
@@ -478,6 +477,7 @@ namespace ZENRERO.ViewModels
             _placeLocation = place.Location;
             var addressComponents = placeDetail.Result.AddressComponents;
             IsVisibleListView = false;
+            _streetNumber = _street = _locality = _country = _postalCode = null;
 
             foreach (var component in addressComponents)
             {

@@ -1,10 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using FreshMvvm;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using ZENRERO.Helpers;
+using ZENRERO.Helpers.PopUps;
+using ZENRERO.Models;
+using ZENRERO.Models.DataObjects;
+using ZENRERO.Resources;
+using ZENRERO.Services.Abstraction;
+using ZENRERO.Services.Implementation;
+using Xamarin.Forms;
+
 namespace ZENRERO.ViewModels
 {
     /// <summary>
-    /// Contact creation screen, pushed with a Tuple&lt;bool, bool, object&gt; (Item1: a professional
-    /// contact). Empty for now: the form comes with the contact-creation work.
+    /// Contact form, pushed with a Tuple&lt;bool, bool, object&gt;: Item1 a professional contact
+    /// (who belongs to a company), Item2 a new contact, Item3 the Contact to modify. Save returns
+    /// the contact to the previous page model; Back returns nothing.
     /// </summary>
     public class NewContactPageModel : BaseViewModel
     {
+        readonly IPlaceService _placeService = new PlaceService();
+        Contact contact;
+        bool isNew;
+        string pickedPlace;
+        double? latitude;
+        double? longitude;
+
+        bool isProfessional;
+        public bool IsProfessional { get => isProfessional; set { if (isProfessional == value) return; isProfessional = value; RaisePropertyChanged(nameof(IsProfessional)); } }
+
+        string firstname;
+        public string Firstname { get => firstname; set { if (string.Equals(firstname, value)) return; firstname = value; RaisePropertyChanged(nameof(Firstname)); } }
+
+        string lastname;
+        public string Lastname { get => lastname; set { if (string.Equals(lastname, value)) return; lastname = value; RaisePropertyChanged(nameof(Lastname)); } }
+
+        string email;
+        public string Email { get => email; set { if (string.Equals(email, value)) return; email = value; RaisePropertyChanged(nameof(Email)); } }
+
+        string mobile;
+        public string Mobile { get => mobile; set { if (string.Equals(mobile, value)) return; mobile = value; RaisePropertyChanged(nameof(Mobile)); } }
+
+        string phone;
+        public string Phone { get => phone; set { if (string.Equals(phone, value)) return; phone = value; RaisePropertyChanged(nameof(Phone)); } }
+
+        string postalCode;
+        public string PostalCode { get => postalCode; set { if (string.Equals(postalCode, value)) return; postalCode = value; RaisePropertyChanged(nameof(PostalCode)); } }
+
+        /// <summary>
+        /// The address typed; picking a suggestion gives the contact its position and postal code.
+        /// </summary>
+        string searchText;
+        public string SearchText { get => searchText; set { if (string.Equals(searchText, value)) return; searchText = value; RaisePropertyChanged(nameof(SearchText)); } }
+
+        /// <summary>
+        /// Shown with a capital; stored in lower case (ContactQualification).
+        /// </summary>
+        public List<string> Qualifications { get; } = Enum.GetNames(typeof(ContactQualification)).Select(x => char.ToUpper(x[0]) + x.Substring(1)).ToList();
+
+        string qualification;
+        public string Qualification { get => qualification; set { if (string.Equals(qualification, value)) return; qualification = value; RaisePropertyChanged(nameof(Qualification)); } }
+
+        int weight;
+        public int Weight { get => weight; set { if (weight == value) return; weight = value; RaisePropertyChanged(nameof(Weight)); } }
+
+        List<Company> companies;
+        public List<Company> Companies { get => companies; set { companies = value; RaisePropertyChanged(nameof(Companies)); } }
+
+        Company company;
+        public Company Company { get => company; set { if (Equals(company, value)) return; company = value; RaisePropertyChanged(nameof(Company)); } }
+
+        List<CollectSource> collectSources;
+        public List<CollectSource> CollectSources { get => collectSources; set { collectSources = value; RaisePropertyChanged(nameof(CollectSources)); } }
+
+        CollectSource collectSource;
+        public CollectSource CollectSource { get => collectSource; set { if (Equals(collectSource, value)) return; collectSource = value; RaisePropertyChanged(nameof(CollectSource)); } }
+
+        /// <summary>
+        /// Tag ids joined by commas ("id1,id2,"), as Contact.Tags.
+        /// </summary>
+        string tags;
+
+        string tagsText;
+        public string TagsText { get => tagsText; set { if (string.Equals(tagsText, value)) return; tagsText = value; RaisePropertyChanged(nameof(TagsText)); } }
+
+        ObservableCollection<PlaceLocation> locations = new ObservableCollection<PlaceLocation>();
+        public ObservableCollection<PlaceLocation> Locations { get => locations; set { locations = value; RaisePropertyChanged(nameof(Locations)); } }
+
+        bool isVisibleListView;
+        public bool IsVisibleListView { get => isVisibleListView; set { if (isVisibleListView == value) return; isVisibleListView = value; RaisePropertyChanged(nameof(IsVisibleListView)); } }
+
+        /// <summary>
+        /// True when the page was pushed modally (in a navigation page of the modal stack).
+        /// </summary>
+        bool IsModal => CurrentPage.Navigation.ModalStack.Any(x => x == CurrentPage || x == CurrentPage.Parent);
+
+        public Command BackCommand => new Command(async () => await CoreMethods.PopPageModel(IsModal, true));
+
+        public Command SaveCommand => new Command(async () =>
+        {
+            if (!string.IsNullOrEmpty(Email) && !(new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Match(Email).Success))
+            {
+                await CoreMethods.DisplayAlert("Erreur", "L'email n'est pas au bon format. Merci de corriger", "Ok");
+                return;
+            }
+            if (string.IsNullOrWhiteSpace(Firstname) && string.IsNullOrWhiteSpace(Lastname))
+            {
+                await CoreMethods.DisplayAlert("Erreur", "Il faut qu'à minima le nom ou le prénom soit rempli", "Ok");
+                return;
+            }
+
+            contact.Firstname = Firstname;
+            contact.Lastname = Lastname;
+            contact.Email = Email;
+            contact.Mobile = Mobile;
+            contact.Phone = Phone;
+            contact.ZipCode = PostalCode;
+            contact.Latitude = latitude;
+            contact.Longitude = longitude;
+            contact.Qualification = Qualification?.ToLower();
+            contact.Weight = Weight;
+            contact.CollectSourceId = CollectSource?.Id;
+            contact.Tags = tags;
+            if (IsProfessional)
+            {
+                contact.CompanyId = Company?.Id;
+                contact.CompanyName = Company?.Name;
+                contact.CompanyZipCode = Company?.ZipCode;
+            }
+
+            var success = isNew ? await StoreManager.ContactStore.InsertAsync(contact, true) : await StoreManager.ContactStore.UpdateAsync(contact);
+            if (success)
+                await CoreMethods.PopPageModel(contact, IsModal, true);
+            else
+                await CoreMethods.DisplayAlert(AppResources.Error, AppResources.NotEntertainRequest, AppResources.Ok);
+        });
+
+        /// <summary>
+        /// Opens the tag popup; its Result (null when dismissed) replaces the contact's tags.
+        /// </summary>
+        public Command TagCommand => new Command(async () =>
+        {
+            var page = (PopupPage)FreshPageModelResolver.ResolvePageModel<SelectTagPageModel>();
+            var closed = new TaskCompletionSource<bool>();
+            page.Disappearing += (sender, e) => closed.TrySetResult(true);
+            await PopupNavigation.Instance.PushAsync(page);
+            await closed.Task;
+            var result = ((SelectTagPageModel)page.BindingContext).Result;
+            if (result != null)
+            {
+                tags = result;
+                await ShowTags();
+            }
+        });
+
+        /// <summary>
+        /// Lists the address suggestions from 3 characters on, except for the place just picked.
+        /// </summary>
+        public Command FindPlaceCommand => new Command<string>(async (text) =>
+        {
+            if (text?.Length >= 3 && text != pickedPlace)
+            {
+                var result = await _placeService.GetResult(text);
+                // A later keystroke has started its own search.
+                if (text != SearchText)
+                    return;
+                Locations = new ObservableCollection<PlaceLocation>(result?.predictions?.Select(x => new PlaceLocation { Id = x.place_id, Location = x.description }) ?? new PlaceLocation[0]);
+                IsVisibleListView = Locations.Any();
+            }
+            else
+            {
+                IsVisibleListView = false;
+                Locations.Clear();
+            }
+        });
+
+        public Command PickPlaceCommand => new Command<PlaceLocation>(async (place) =>
+        {
+            var detail = await _placeService.GetResultDetail(place.Id);
+            pickedPlace = detail.Result.Name;
+            SearchText = detail.Result.Name;
+            latitude = detail.Result.Geometry.Location.Lat;
+            longitude = detail.Result.Geometry.Location.Lng;
+            PostalCode = detail.Result.AddressComponents.FirstOrDefault(x => x.Types.Contains("postal_code"))?.LongName;
+            IsVisibleListView = false;
+        });
+
+        async Task ShowTags()
+        {
+            var all = await StoreManager.TagStore.GetItemsAsync(false, true);
+            var ids = (tags ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            TagsText = string.Join(", ", all.Where(x => ids.Contains(x.Id)).Select(x => x.Name));
+        }
+
+        public override async void Init(object initData)
+        {
+            base.Init(initData);
+            var data = (Tuple<bool, bool, object>)initData;
+            IsProfessional = data.Item1;
+            isNew = data.Item2;
+            contact = data.Item3 as Contact ?? new Contact { UserId = Settings.UserId };
+            Title = isNew ? "Nouveau contact" : "Contact";
+
+            Firstname = contact.Firstname;
+            Lastname = contact.Lastname;
+            Email = contact.Email;
+            Mobile = contact.Mobile;
+            Phone = contact.Phone;
+            PostalCode = contact.ZipCode;
+            latitude = contact.Latitude;
+            longitude = contact.Longitude;
+            Qualification = Qualifications.FirstOrDefault(x => x.ToLower() == (contact.Qualification ?? (isNew ? ContactQualification.lead.ToString() : null)));
+            Weight = contact.Weight;
+            tags = contact.Tags;
+
+            Companies = (await StoreManager.CompanyStore.GetItemsAsync(false, true)).ToList();
+            Company = Companies.FirstOrDefault(x => x.Id == contact.CompanyId);
+            CollectSources = (await StoreManager.CollectSourceStore.GetItemsAsync(false, true)).ToList();
+            CollectSource = CollectSources.FirstOrDefault(x => x.Id == contact.CollectSourceId);
+            await ShowTags();
+        }
     }
 }

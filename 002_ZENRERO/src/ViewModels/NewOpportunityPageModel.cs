@@ -226,6 +226,19 @@ namespace ZENRERO.ViewModels
             }
         }
 
+        /// <summary>
+        /// A user picked in the popup becomes the opportunity's associated user; a dismissed popup
+        /// changes nothing.
+        /// </summary>
+        public Command UserCommand => new Command(async () =>
+        {
+            var picked = await ToastService.ShowSearchUser();
+            if (picked != null)
+            {
+                user = picked;
+                UserName = picked.Name;
+            }
+        });
 
         public Command BackCommand
         {
@@ -382,6 +395,7 @@ namespace ZENRERO.ViewModels
             if (initData is Opportunity)
             {
                 Opportunity = (Opportunity)initData;
+                SelectedIndex = Math.Max(0, Tabs.ToList().FindIndex(x => x.OpportunityStepId == Opportunity.OpportunityStepId));
                 Subject = Opportunity.Subject;
                 Amount = Opportunity.Amount;
                 Content = Opportunity.Content;

@@ -77,7 +77,6 @@ namespace ZENRERO.ViewModels
             // example, 45 in total with 20 returned means more can be loaded.
             var numberTotalOfItems = (notificationList as IQueryResultEnumerable<Notification>).TotalCount;
 
-            // When nothing is returned, Notifications stays null and IsEmpty is not changed.
             if (notificationList != null && notificationList.Any())
             {
                 // This saved copy is the base that LoadMoreCommand appends later pages to.
@@ -98,8 +97,8 @@ namespace ZENRERO.ViewModels
                 }
 
                 Notifications = new ObservableCollection<NotificationModel>(notificationModelList);
-                IsEmpty = !Notifications.Any();
             }
+            IsEmpty = Notifications == null;
             IsLoading = false;
         }
 

@@ -274,14 +274,13 @@ namespace ZENRERO.ViewModels
 					
 					note.DoneAt = Opportunity.DoneAt;
 					note.ReferenceId = Opportunity.Id;
+					note.DatabaseInsertAt = System.DateTime.Now;
 
 					// For example, Subject "Devis", Amount 1500, state won and Content "Rappel"
 					// give "<b>Devis</b><br />1500 € Gagnée<br />Rappel".
 					note.Content = string.IsNullOrEmpty(Opportunity.Subject) ? "" : $"<b>{ Opportunity.Subject }</b><br />";
 					note.Content += Opportunity.Amount.HasValue ? $"{ Opportunity.Amount } € " : "";
-					// The won or lost label is only added when an amount is present, so a closing
-					// without an amount records no outcome wording.
-					note.Content += (Opportunity.Amount.HasValue && Opportunity.State != null) ? $"{ state }<br />" : "";
+					note.Content += Opportunity.State != null ? $"{ state }<br />" : "";
 					note.Content += Opportunity.Content != null ? Opportunity.Content : "";
 
 					// The personal-data flag travels with the content copied into the note.

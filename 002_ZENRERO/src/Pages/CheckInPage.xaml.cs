@@ -1,0 +1,10 @@
+namespace ZENRERO.Pages
+{
+    public partial class CheckInPage : BasePage
+    {
+        public CheckInPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

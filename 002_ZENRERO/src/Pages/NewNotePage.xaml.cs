@@ -1,0 +1,10 @@
+namespace ZENRERO.Pages
+{
+    public partial class NewNotePage : BasePage
+    {
+        public NewNotePage()
+        {
+            InitializeComponent();
+        }
+    }
+}
