@@ -30,10 +30,6 @@ namespace FreshMvvm
         {
         }
 
-        protected virtual void ViewIsDisappearing(object sender, EventArgs e)
-        {
-        }
-
         protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
@@ -42,7 +38,6 @@ namespace FreshMvvm
         internal void WireEvents(Page page)
         {
             page.Appearing += (sender, e) => ViewIsAppearing(sender, e);
-            page.Disappearing += (sender, e) => ViewIsDisappearing(sender, e);
         }
     }
 }

@@ -24,15 +24,6 @@ namespace FreshMvvm
             }
         }
 
-        public void Register<T>(T instance) where T : class
-        {
-            lock (gate)
-            {
-                types.Remove(typeof(T));
-                instances[typeof(T)] = instance;
-            }
-        }
-
         public T Resolve<T>() where T : class
         {
             lock (gate)

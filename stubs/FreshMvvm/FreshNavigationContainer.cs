@@ -5,15 +5,8 @@ namespace FreshMvvm
 {
     public class FreshNavigationContainer : NavigationPage
     {
-        public FreshNavigationContainer(Page page) : this(page, null)
+        public FreshNavigationContainer(Page page) : base(page)
         {
         }
-
-        public FreshNavigationContainer(Page page, string navigationServiceName) : base(page)
-        {
-            NavigationServiceName = navigationServiceName;
-        }
-
-        public string NavigationServiceName { get; }
     }
 }

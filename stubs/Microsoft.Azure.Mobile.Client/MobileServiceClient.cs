@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
@@ -11,6 +12,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Microsoft.WindowsAzure.MobileServices.Sync;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 
 namespace Microsoft.WindowsAzure.MobileServices
@@ -96,8 +98,6 @@ namespace Microsoft.WindowsAzure.MobileServices
 		IMobileServiceTableQuery<T> Where(Expression<Func<T, bool>> predicate);
 		IMobileServiceTableQuery<T> OrderBy<TKey>(Expression<Func<T, TKey>> keySelector);
 		IMobileServiceTableQuery<T> OrderByDescending<TKey>(Expression<Func<T, TKey>> keySelector);
-		IMobileServiceTableQuery<T> ThenBy<TKey>(Expression<Func<T, TKey>> keySelector);
-		IMobileServiceTableQuery<T> ThenByDescending<TKey>(Expression<Func<T, TKey>> keySelector);
 		IMobileServiceTableQuery<T> Skip(int count);
 		IMobileServiceTableQuery<T> Take(int count);
 		IMobileServiceTableQuery<T> IncludeTotalCount();
@@ -145,12 +145,10 @@ namespace Microsoft.WindowsAzure.MobileServices
 			return copy;
 		}
 
-		private IMobileServiceTableQuery<T> Order<TKey>(Expression<Func<T, TKey>> keySelector, bool descending, bool then)
+		private IMobileServiceTableQuery<T> Order<TKey>(Expression<Func<T, TKey>> keySelector, bool descending)
 		{
 			var key = keySelector.Compile();
-			return With(q => q.orderings.Add(rows => then && rows is IOrderedEnumerable<T> ordered
-				? (descending ? ordered.ThenByDescending(key) : ordered.ThenBy(key))
-				: (descending ? rows.OrderByDescending(key) : rows.OrderBy(key))));
+			return With(q => q.orderings.Add(rows => descending ? rows.OrderByDescending(key) : rows.OrderBy(key)));
 		}
 
 		public IMobileServiceTableQuery<T> Where(Expression<Func<T, bool>> predicate)
@@ -159,13 +157,9 @@ namespace Microsoft.WindowsAzure.MobileServices
 			return With(q => q.predicates.Add(test));
 		}
 
-		public IMobileServiceTableQuery<T> OrderBy<TKey>(Expression<Func<T, TKey>> keySelector) => Order(keySelector, false, false);
+		public IMobileServiceTableQuery<T> OrderBy<TKey>(Expression<Func<T, TKey>> keySelector) => Order(keySelector, false);
 
-		public IMobileServiceTableQuery<T> OrderByDescending<TKey>(Expression<Func<T, TKey>> keySelector) => Order(keySelector, true, false);
-
-		public IMobileServiceTableQuery<T> ThenBy<TKey>(Expression<Func<T, TKey>> keySelector) => Order(keySelector, false, true);
-
-		public IMobileServiceTableQuery<T> ThenByDescending<TKey>(Expression<Func<T, TKey>> keySelector) => Order(keySelector, true, true);
+		public IMobileServiceTableQuery<T> OrderByDescending<TKey>(Expression<Func<T, TKey>> keySelector) => Order(keySelector, true);
 
 		public IMobileServiceTableQuery<T> Skip(int count) => With(q => q.skip = (skip ?? 0) + count);
 
@@ -187,7 +181,7 @@ namespace Microsoft.WindowsAzure.MobileServices
 
 		public Task<IEnumerable<T>> ToEnumerableAsync()
 		{
-			IEnumerable<T> rows = table.Context.Store.Rows(table.TableName).Select(r => r.ToObject<T>())
+			IEnumerable<T> rows = table.Context.Store.Rows(table.TableName).Select(r => r.ToObject<T>(Json.Serializer))
 				.Where(item => predicates.All(p => Matches(p, item))).ToList();
 			foreach (var order in orderings)
 				rows = order(rows);
@@ -205,6 +199,25 @@ namespace Microsoft.WindowsAzure.MobileServices
 
 	internal static class Json
 	{
+		// Converts the rows of the local store to and from the model types: dates are written in UTC (a Local or
+		// Unspecified DateTime counts as local time) and read back in local time.
+		public static readonly JsonSerializer Serializer = JsonSerializer.Create(new JsonSerializerSettings { Converters = { new UtcDateConverter() } });
+
+		private class UtcDateConverter : IsoDateTimeConverter
+		{
+			public UtcDateConverter()
+			{
+				DateTimeStyles = DateTimeStyles.AdjustToUniversal;
+				Culture = CultureInfo.InvariantCulture;
+			}
+
+			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+			{
+				var value = base.ReadJson(reader, objectType, existingValue, serializer);
+				return value is DateTime date ? date.ToLocalTime() : value;
+			}
+		}
+
 		// Dates stay as text as the server wrote them; values typed DateTime on the models still read them.
 		public static JToken Parse(string text)
 		{

@@ -80,15 +80,6 @@ namespace Microsoft.WindowsAzure.MobileServices.SQLiteStore
 				return Table(table).OfType<JObject>().Select(r => (JObject)r.DeepClone()).ToList();
 		}
 
-		internal long PendingCount
-		{
-			get
-			{
-				lock (gate)
-					return Queue.Count;
-			}
-		}
-
 		// Applies an insert, update or delete to the local rows at once and queues it for the push.
 		internal void Change(string table, string op, JObject row)
 		{
@@ -145,16 +136,5 @@ namespace Microsoft.WindowsAzure.MobileServices.SQLiteStore
 
 		private static DateTimeOffset Time(string text) =>
 			DateTimeOffset.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
-
-		internal void Purge(string table)
-		{
-			lock (gate)
-			{
-				Tables[table] = new JArray();
-				foreach (var token in ((JObject)data["tokens"]).Properties().Where(p => p.Name.StartsWith(table + "/")).ToList())
-					token.Remove();
-				Save();
-			}
-		}
 	}
 }

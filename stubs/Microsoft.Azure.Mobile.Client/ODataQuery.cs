@@ -1,5 +1,5 @@
-// Stand-in for the OData reading of the Azure Mobile Apps local store (not served by NuGet here): the $filter, $orderby, $skip, $top
-// and $inlinecount options that the app's ReadAsync calls pass, evaluated on the local rows.
+// Stand-in for the OData reading of the Azure Mobile Apps local store (not served by NuGet here): the $filter, $orderby (one
+// ascending key), $skip, $top and $inlinecount options that the app's ReadAsync calls pass, evaluated on the local rows.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -37,15 +37,7 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
 				});
 			}
 			if (options.TryGetValue("$orderby", out var orderby))
-				foreach (var key in orderby.Split(',').Select(k => k.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)))
-				{
-					var comparer = Comparer<object>.Create(Compare);
-					Func<JObject, object> field = row => Value(row.GetValue(key[0], StringComparison.OrdinalIgnoreCase));
-					var descending = key.Length > 1 && key[1].Equals("desc", StringComparison.OrdinalIgnoreCase);
-					result = result is IOrderedEnumerable<JObject> ordered
-						? (descending ? ordered.ThenByDescending(field, comparer) : ordered.ThenBy(field, comparer))
-						: (descending ? result.OrderByDescending(field, comparer) : result.OrderBy(field, comparer));
-				}
+				result = result.OrderBy(row => Value(row.GetValue(orderby.Trim(), StringComparison.OrdinalIgnoreCase)), Comparer<object>.Create(Compare));
 			var all = result.ToList();
 			IEnumerable<JObject> page = all;
 			if (options.TryGetValue("$skip", out var skip))

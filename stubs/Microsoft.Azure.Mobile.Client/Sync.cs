@@ -1,7 +1,6 @@
 // Stand-in for the Azure Mobile Apps offline sync (namespace Microsoft.WindowsAzure.MobileServices.Sync, not served by NuGet here):
 // the sync context that pushes the queued changes and the sync table that reads and changes the local store, only the members the app calls.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Net;
@@ -22,7 +21,6 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
 		bool IsInitialized { get; }
 		Task InitializeAsync(IMobileServiceLocalStore store);
 		Task PushAsync();
-		long PendingOperations { get; }
 	}
 
 	public interface IMobileServiceSyncTable<T>
@@ -30,19 +28,12 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
 		IMobileServiceTableQuery<T> CreateQuery();
 		IMobileServiceTableQuery<T> Where(Expression<Func<T, bool>> predicate);
 		IMobileServiceTableQuery<T> OrderBy<TKey>(Expression<Func<T, TKey>> keySelector);
-		IMobileServiceTableQuery<T> OrderByDescending<TKey>(Expression<Func<T, TKey>> keySelector);
-		IMobileServiceTableQuery<T> Skip(int count);
-		IMobileServiceTableQuery<T> Take(int count);
-		IMobileServiceTableQuery<T> IncludeTotalCount();
-		Task<IEnumerable<T>> ToEnumerableAsync();
-		Task<List<T>> ToListAsync();
 		Task PullAsync(string queryId, IMobileServiceTableQuery<T> query);
 		Task InsertAsync(T item);
 		Task UpdateAsync(T item);
 		Task DeleteAsync(T item);
 		Task<T> LookupAsync(string id);
 		Task<JToken> ReadAsync(string query);
-		Task PurgeAsync();
 	}
 
 	internal class MobileServiceSyncContext : IMobileServiceSyncContext
@@ -60,8 +51,6 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
 		internal MobileServiceSQLiteStore Store => store ?? throw new InvalidOperationException("The sync context is not initialized.");
 
 		public bool IsInitialized => store != null;
-
-		public long PendingOperations => store?.PendingCount ?? 0;
 
 		public Task InitializeAsync(IMobileServiceLocalStore store)
 		{
@@ -129,18 +118,6 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
 
 		public IMobileServiceTableQuery<T> OrderBy<TKey>(Expression<Func<T, TKey>> keySelector) => CreateQuery().OrderBy(keySelector);
 
-		public IMobileServiceTableQuery<T> OrderByDescending<TKey>(Expression<Func<T, TKey>> keySelector) => CreateQuery().OrderByDescending(keySelector);
-
-		public IMobileServiceTableQuery<T> Skip(int count) => CreateQuery().Skip(count);
-
-		public IMobileServiceTableQuery<T> Take(int count) => CreateQuery().Take(count);
-
-		public IMobileServiceTableQuery<T> IncludeTotalCount() => CreateQuery().IncludeTotalCount();
-
-		public Task<IEnumerable<T>> ToEnumerableAsync() => CreateQuery().ToEnumerableAsync();
-
-		public Task<List<T>> ToListAsync() => CreateQuery().ToListAsync();
-
 		public Task PullAsync(string queryId, IMobileServiceTableQuery<T> query) => Context.PullAsync(TableName, queryId);
 
 		public Task InsertAsync(T item)
@@ -148,34 +125,30 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
 			var idProperty = typeof(T).GetProperty("Id");
 			if (idProperty != null && idProperty.PropertyType == typeof(string) && string.IsNullOrEmpty((string)idProperty.GetValue(item)))
 				idProperty.SetValue(item, Guid.NewGuid().ToString());
-			Context.Store.Change(TableName, "insert", JObject.FromObject(item));
+			Context.Store.Change(TableName, "insert", JObject.FromObject(item, Json.Serializer));
 			return Task.CompletedTask;
 		}
 
 		public Task UpdateAsync(T item)
 		{
-			Context.Store.Change(TableName, "update", JObject.FromObject(item));
+			Context.Store.Change(TableName, "update", JObject.FromObject(item, Json.Serializer));
 			return Task.CompletedTask;
 		}
 
 		public Task DeleteAsync(T item)
 		{
-			Context.Store.Change(TableName, "delete", JObject.FromObject(item));
+			Context.Store.Change(TableName, "delete", JObject.FromObject(item, Json.Serializer));
 			return Task.CompletedTask;
 		}
 
 		public Task<T> LookupAsync(string id)
 		{
 			var row = Context.Store.Rows(TableName).FirstOrDefault(r => string.Equals(MobileServiceSQLiteStore.IdOf(r), id, StringComparison.OrdinalIgnoreCase));
-			return Task.FromResult(row == null ? default : row.ToObject<T>());
+			return Task.FromResult(row == null ? default : row.ToObject<T>(Json.Serializer));
 		}
 
-		public Task<JToken> ReadAsync(string query) => Task.FromResult(ODataQuery.Read(Context.Store.Rows(TableName), query));
-
-		public Task PurgeAsync()
-		{
-			Context.Store.Purge(TableName);
-			return Task.CompletedTask;
-		}
+		// The rows go through T first, so that their dates are local times as the app reads them.
+		public Task<JToken> ReadAsync(string query) =>
+			Task.FromResult(ODataQuery.Read(Context.Store.Rows(TableName).Select(r => JObject.FromObject(r.ToObject<T>(Json.Serializer))).ToList(), query));
 	}
 }

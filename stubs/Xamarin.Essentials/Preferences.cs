@@ -45,12 +45,6 @@ namespace Xamarin.Essentials
             }
         }
 
-        public static bool ContainsKey(string key)
-        {
-            lock (gate)
-                return Load().ContainsKey(key);
-        }
-
         public static void Remove(string key)
         {
             lock (gate)
@@ -61,23 +55,9 @@ namespace Xamarin.Essentials
             }
         }
 
-        public static void Clear()
-        {
-            lock (gate)
-                Save(new Dictionary<string, string>());
-        }
-
         public static string Get(string key, string defaultValue) => GetRaw(key) ?? defaultValue;
 
-        public static bool Get(string key, bool defaultValue) => GetRaw(key) is string s && bool.TryParse(s, out var v) ? v : defaultValue;
-
-        public static int Get(string key, int defaultValue) => GetRaw(key) is string s && int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : defaultValue;
-
         public static long Get(string key, long defaultValue) => GetRaw(key) is string s && long.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : defaultValue;
-
-        public static double Get(string key, double defaultValue) => GetRaw(key) is string s && double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : defaultValue;
-
-        public static DateTime Get(string key, DateTime defaultValue) => GetRaw(key) is string s && long.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? DateTime.FromBinary(v) : defaultValue;
 
         public static void Set(string key, string value)
         {
@@ -87,14 +67,6 @@ namespace Xamarin.Essentials
                 SetRaw(key, value);
         }
 
-        public static void Set(string key, bool value) => SetRaw(key, value.ToString());
-
-        public static void Set(string key, int value) => SetRaw(key, value.ToString(CultureInfo.InvariantCulture));
-
         public static void Set(string key, long value) => SetRaw(key, value.ToString(CultureInfo.InvariantCulture));
-
-        public static void Set(string key, double value) => SetRaw(key, value.ToString("R", CultureInfo.InvariantCulture));
-
-        public static void Set(string key, DateTime value) => SetRaw(key, value.ToBinary().ToString(CultureInfo.InvariantCulture));
     }
 }

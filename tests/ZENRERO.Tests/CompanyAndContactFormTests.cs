@@ -174,7 +174,7 @@ namespace ZENRERO.Tests
         }
 
         [Fact]
-        public void PrivateContactIsCreatedWithTwoTagsAndItsAddress()
+        public void PrivateContactIsCreatedWithItsTagsAndPostalCode()
         {
             using var world = new AppWorld();
             var form = NewPrivateContact(world);
@@ -183,27 +183,33 @@ namespace ZENRERO.Tests
             world.Run(() =>
             {
                 form.Firstname = "Zoé"; form.Lastname = "Martin"; form.Email = "zoe.martin@exemple.fr"; form.Mobile = "06 01 02 03 04";
-                form.Qualification = "Prospect"; form.Weight = 3; form.CollectSource = form.CollectSources.Single(s => s.Id == "cs2");
-                form.TagCommand.Execute(null);
+                form.Qualification = "Prospect"; form.Weight = 3; form.CollectSource = form.CollectSources.Single(s => s.Id == "cs2"); form.PostalCode = "69001";
             });
-            var popup = world.Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() as SelectTagPage);
-            var tags = world.Until(() => popup.BindingContext is SelectTagPageModel m && m.ItemSource?.Count == 5 ? m : null);
-            world.Run(() =>
+            // Ticks the tags on the popup and saves it; it opens again with them ticked, and a third one adds to them.
+            List<string> Tick(params string[] ids)
             {
-                foreach (var id in new[] { "t2", "t4", "t1", "t1" })
-                    tags.ItemTappedCommand.Execute(tags.ItemSource.Single(t => t.Tag.Id == id));
-                tags.SavePopUpCommand.Execute(null);
-            });
+                world.Run(() => form.TagCommand.Execute(null));
+                var popup = world.Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() as SelectTagPage);
+                var tags = world.Until(() => popup.BindingContext as SelectTagPageModel);
+                var ticked = tags.ItemSource.Where(t => t.IsSelected).Select(t => t.Tag.Id).ToList();
+                world.Run(() =>
+                {
+                    foreach (var id in ids)
+                        tags.ItemTappedCommand.Execute(tags.ItemSource.Single(t => t.Tag.Id == id));
+                    tags.SavePopUpCommand.Execute(null);
+                });
+                return ticked;
+            }
+            Assert.Empty(Tick("t2", "t4", "t1", "t1"));
             world.Until(() => form.TagsText == "Salon, Newsletter");
-            var located = PickAddress(world, "places");
+            Assert.Equal(new[] { "t2", "t4" }, Tick("t1"));
+            world.Until(() => form.TagsText == "VIP, Salon, Newsletter");
 
             world.Run(() => form.SaveCommand.Execute(null));
             world.Until(() => world.Top<ContactListTab2PageModel>());
             var row = world.Read("Contact").Single(c => (string)c["lastname"] == "Martin");
-            Assert.Equal(new[] { "Zoé", "zoe.martin@exemple.fr", "06 01 02 03 04", "prospect", "3", "cs2", "t2,t4,", "u1", null },
-                new[] { "firstname", "email", "mobile", "qualification", "weight", "collectSourceId", "tags", "userId", "companyId" }.Select(k => (string)row[k]));
-            Assert.Equal(located ? "69001" : null, (string)row["zipCode"]);
-            Assert.Equal(located ? 45.767 : (double?)null, (double?)row["latitude"]);
+            Assert.Equal(new[] { "Zoé", "zoe.martin@exemple.fr", "06 01 02 03 04", "69001", "prospect", "3", "cs2", "t1,t2,t4,", "u1", null },
+                new[] { "firstname", "email", "mobile", "zipCode", "qualification", "weight", "collectSourceId", "tags", "userId", "companyId" }.Select(k => (string)row[k]));
         }
 
         [Fact]

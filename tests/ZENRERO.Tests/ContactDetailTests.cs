@@ -30,7 +30,7 @@ namespace ZENRERO.Tests
             world.Write("Note", new { id = "xr", content = "Rappeler", contactId = "x1", reminderAt = Soon },
                 new { id = "xd", content = "Fait", contactId = "x1", reminderAt = Soon, doneAt = Soon, databaseInsertAt = "2026-11-01T00:00:00Z" },
                 new { id = "xn", subject = "Visite", content = "Vu le gérant", contactId = "x1", databaseInsertAt = "2026-12-01T00:00:00Z" });
-            world.Write("Opportunity", new { id = "xo", subject = "Four", state = "inProgress", opportunityStepId = "os2", contactId = "x1" },
+            world.Write("Opportunity", new { id = "xo", subject = "Four", state = "inProgress", opportunityStepId = "os2", contactId = "x1", contentHasRgpdData = true },
                 new { id = "xw", subject = "Vitrine", state = "won", doneAt = Soon, contactId = "x1" });
             return world.SignIn();
         }
@@ -72,7 +72,7 @@ namespace ZENRERO.Tests
 
             HostPlatform.OpenedUris.Clear();
             world.Run(() => { detail.EmailCommand.Execute(null); detail.CallCommand.Execute(detail.Contact.Mobile); detail.MapCommand.Execute(null); });
-            Assert.Equal("mailto:t.aubry@exemple.fr tel:0611223344 https://maps.google.com/?q=10 Rue de la République 69001 Lyon",
+            Assert.Equal("mailto:t.aubry@exemple.fr tel:0611223344 geo:0,0?q=10 Rue de la République 69001 Lyon",
                 Uri.UnescapeDataString(string.Join(" ", HostPlatform.OpenedUris.Select(x => x.OriginalString))));
 
             // A contact with nothing: an empty cell per group, no phone row.
@@ -185,7 +185,7 @@ namespace ZENRERO.Tests
             Back(world, () => detail.DetailSource[2].Count == 3);
             Assert.Equal("Empty", Ids(detail, 0).Single());
 
-            // The opportunity's form, opened from its detail, keeps its step.
+            // The opportunity's form, opened from its detail, keeps its step and its personal-data flag.
             Menu(world, 1, "Modifier");
             var sheet = world.Until(() => world.Top<OpportunityDetailPageModel>());
             world.Run(() => sheet.ModifyCommand.Execute(null));
@@ -193,7 +193,8 @@ namespace ZENRERO.Tests
             world.Until(() => form.Subject == "Four");
             world.Run(() => { form.Subject = "Four à pain"; form.SaveCommand.Execute(null); });
             world.Until(() => sheet.Subject == "Four à pain");
-            Assert.Equal("os2", Stored(world, x => x.OpportunityStore.GetItemAsync("xo")).OpportunityStepId);
+            var modified = Stored(world, x => x.OpportunityStore.GetItemAsync("xo"));
+            Assert.Equal(("os2", true), (modified.OpportunityStepId, modified.ContentHasRgpdData));
             world.Run(() => world.TopPage.Navigation.PopAsync());
 
             world.Choose = (title, buttons) => buttons.First(x => x == "Perdue");

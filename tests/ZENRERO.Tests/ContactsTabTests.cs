@@ -170,6 +170,9 @@ namespace ZENRERO.Tests
             Assert.Equal(initial, Lists());
             Pick(world, list, "Suivi par", "Julien Bernard");
             Assert.Equal(new[] { "Équipe Paris" }, Items(list, "Equipe de vente"));
+            // Unticked, the coworker no longer narrows the teams.
+            Pick(world, list, "Suivi par", "Julien Bernard");
+            Assert.Equal(initial[1], Items(list, "Equipe de vente"));
         }
 
         static object[] Rows()

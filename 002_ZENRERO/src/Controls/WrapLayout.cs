@@ -4,8 +4,7 @@ using Xamarin.Forms;
 namespace ZENRERO.Controls
 {
     /// <summary>
-    /// Lays its children out in a row (or a column) and starts a new row (or column) when the next
-    /// child would not fit.
+    /// Lays its children out in a row and starts a new row when the next child would not fit.
     /// </summary>
     public class WrapLayout : Layout<View>
     {
@@ -37,44 +36,31 @@ namespace ZENRERO.Controls
 
         Size Arrange(double x, double y, double width, double height, bool apply)
         {
-            bool horizontal = Orientation == StackOrientation.Horizontal;
-            // "Main" runs along a line, "cross" from one line to the next.
-            double mainLimit = horizontal ? width : height;
-            double main = 0, cross = 0, lineCross = 0, usedMain = 0;
+            double left = 0, top = 0, lineHeight = 0, usedWidth = 0;
 
             foreach (var child in Children)
             {
                 if (!child.IsVisible)
                     continue;
 
-                var request = horizontal
-                    ? child.Measure(width, double.PositiveInfinity, MeasureFlags.IncludeMargins).Request
-                    : child.Measure(double.PositiveInfinity, height, MeasureFlags.IncludeMargins).Request;
-                double childMain = horizontal ? request.Width : request.Height;
-                double childCross = horizontal ? request.Height : request.Width;
+                var request = child.Measure(width, double.PositiveInfinity, MeasureFlags.IncludeMargins).Request;
 
-                if (main > 0 && main + childMain > mainLimit)
+                if (left > 0 && left + request.Width > width)
                 {
-                    main = 0;
-                    cross += lineCross + Spacing;
-                    lineCross = 0;
+                    left = 0;
+                    top += lineHeight + Spacing;
+                    lineHeight = 0;
                 }
 
                 if (apply)
-                {
-                    var region = horizontal
-                        ? new Rectangle(x + main, y + cross, childMain, childCross)
-                        : new Rectangle(x + cross, y + main, childCross, childMain);
-                    LayoutChildIntoBoundingRegion(child, region);
-                }
+                    LayoutChildIntoBoundingRegion(child, new Rectangle(x + left, y + top, request.Width, request.Height));
 
-                usedMain = Math.Max(usedMain, main + childMain);
-                main += childMain + Spacing;
-                lineCross = Math.Max(lineCross, childCross);
+                usedWidth = Math.Max(usedWidth, left + request.Width);
+                left += request.Width + Spacing;
+                lineHeight = Math.Max(lineHeight, request.Height);
             }
 
-            double usedCross = cross + lineCross;
-            return horizontal ? new Size(usedMain, usedCross) : new Size(usedCross, usedMain);
+            return new Size(usedWidth, top + lineHeight);
         }
     }
 }

@@ -225,7 +225,7 @@ namespace ZENRERO.ViewModels
 
         public Command CallCommand => new Command<string>(number => Device.OpenUri(new Uri("tel:" + number.Replace(" ", ""))));
 
-        public Command MapCommand => new Command(() => Device.OpenUri(new Uri("https://maps.google.com/?q=" + Uri.EscapeDataString($"{Address1} {Address2}".Trim()))));
+        public Command MapCommand => new Command(() => Device.OpenUri(new Uri("geo:0,0?q=" + Uri.EscapeDataString($"{Address1} {Address2}".Trim()))));
 
         /// <summary>
         /// Shows every tag in the wrap layout, in place of the first two.

@@ -367,11 +367,14 @@ namespace ZENRERO.ViewModels
                         {
                             Filters[TabLastIndexLess1].CategoryItemSource.Clear();
                             List<Tuple<string, string>> collectSoucreIdAndName = new List<Tuple<string, string>>();
-                            foreach (var id in filter.SelectedFilters)
+                            // With no coworker selected, the team list goes back to all of the
+                            // current user's own teams.
+                            var coworkerIds = filter.SelectedFilters.Any() ? filter.SelectedFilters.Select(x => x.Id) : new[] { Helpers.Settings.UserId };
+                            foreach (var id in coworkerIds)
                             {
                                 // The current user's memberships are fetched again for each
                                 // selected coworker. The result does not change across iterations.
-                                var salesTeamsOfUserSelected = await StoreManager.UserSalesTeamStore.GetItemsByUserIdAsync(id.Id);
+                                var salesTeamsOfUserSelected = await StoreManager.UserSalesTeamStore.GetItemsByUserIdAsync(id);
                                 var mySalesTeams = await StoreManager.UserSalesTeamStore.GetItemsByUserIdAsync(Helpers.Settings.UserId);
                                 
                                 // Keeps only the teams the selected coworker shares with the

@@ -120,15 +120,12 @@ namespace ZENRERO.ViewModels
         /// </summary>
         public Command ForgotCommand => new Command(() => Device.OpenUri(new Uri(Settings.BackendUrl + "forgot-password")));
 
-        bool isSigningIn;
-
         public Command LoginCommand => new Command(async () =>
         {
             // The keyboard's Go key runs this command too, so the button's condition is checked
-            // here as well; a second press while signing in is ignored.
-            if (!IsButtonEnabled || isSigningIn)
+            // here as well.
+            if (!IsButtonEnabled)
                 return;
-            isSigningIn = true;
 
             bool signedIn;
             try
@@ -138,14 +135,12 @@ namespace ZENRERO.ViewModels
             catch (Exception)
             {
                 // The backend could not be reached or failed.
-                isSigningIn = false;
                 await CoreMethods.DisplayAlert(AppResources.Error, AppResources.NotEntertainRequest, AppResources.Ok);
                 return;
             }
 
             if (!signedIn)
             {
-                isSigningIn = false;
                 await CoreMethods.DisplayAlert(AppResources.Error, AppResources.LoginError, AppResources.Ok);
                 return;
             }

@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using FreshMvvm;
-using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
+using ZENRERO.DataModels;
 using ZENRERO.Helpers;
 using ZENRERO.Helpers.PopUps;
 using ZENRERO.Models;
 using ZENRERO.Models.DataObjects;
 using ZENRERO.Resources;
-using ZENRERO.Services.Abstraction;
-using ZENRERO.Services.Implementation;
 using Xamarin.Forms;
 
 namespace ZENRERO.ViewModels
@@ -25,12 +21,8 @@ namespace ZENRERO.ViewModels
     /// </summary>
     public class NewContactPageModel : BaseViewModel
     {
-        readonly IPlaceService _placeService = new PlaceService();
         Contact contact;
         bool isNew;
-        string pickedPlace;
-        double? latitude;
-        double? longitude;
 
         bool isProfessional;
         public bool IsProfessional { get => isProfessional; set { if (isProfessional == value) return; isProfessional = value; RaisePropertyChanged(nameof(IsProfessional)); } }
@@ -52,12 +44,6 @@ namespace ZENRERO.ViewModels
 
         string postalCode;
         public string PostalCode { get => postalCode; set { if (string.Equals(postalCode, value)) return; postalCode = value; RaisePropertyChanged(nameof(PostalCode)); } }
-
-        /// <summary>
-        /// The address typed; picking a suggestion gives the contact its position and postal code.
-        /// </summary>
-        string searchText;
-        public string SearchText { get => searchText; set { if (string.Equals(searchText, value)) return; searchText = value; RaisePropertyChanged(nameof(SearchText)); } }
 
         /// <summary>
         /// Shown with a capital; stored in lower case (ContactQualification).
@@ -90,12 +76,6 @@ namespace ZENRERO.ViewModels
         string tagsText;
         public string TagsText { get => tagsText; set { if (string.Equals(tagsText, value)) return; tagsText = value; RaisePropertyChanged(nameof(TagsText)); } }
 
-        ObservableCollection<PlaceLocation> locations = new ObservableCollection<PlaceLocation>();
-        public ObservableCollection<PlaceLocation> Locations { get => locations; set { locations = value; RaisePropertyChanged(nameof(Locations)); } }
-
-        bool isVisibleListView;
-        public bool IsVisibleListView { get => isVisibleListView; set { if (isVisibleListView == value) return; isVisibleListView = value; RaisePropertyChanged(nameof(IsVisibleListView)); } }
-
         /// <summary>
         /// True when the page was pushed modally (in a navigation page of the modal stack).
         /// </summary>
@@ -122,8 +102,6 @@ namespace ZENRERO.ViewModels
             contact.Mobile = Mobile;
             contact.Phone = Phone;
             contact.ZipCode = PostalCode;
-            contact.Latitude = latitude;
-            contact.Longitude = longitude;
             contact.Qualification = Qualification?.ToLower();
             contact.Weight = Weight;
             contact.CollectSourceId = CollectSource?.Id;
@@ -143,11 +121,13 @@ namespace ZENRERO.ViewModels
         });
 
         /// <summary>
-        /// Opens the tag popup; its Result (null when dismissed) replaces the contact's tags.
+        /// Opens the tag popup with the contact's tags ticked; its Result (null when dismissed)
+        /// replaces the contact's tags.
         /// </summary>
         public Command TagCommand => new Command(async () =>
         {
-            var page = (PopupPage)FreshPageModelResolver.ResolvePageModel<SelectTagPageModel>();
+            var list = (await StoreManager.TagStore.GetItemsAsync(false, true)).Select(x => new TagListModel { Tag = x, IsSelected = TagIds.Contains(x.Id) }).ToList();
+            var page = new SelectTagPage { BindingContext = new SelectTagPageModel(list) };
             var closed = new TaskCompletionSource<bool>();
             page.Disappearing += (sender, e) => closed.TrySetResult(true);
             await PopupNavigation.Instance.PushAsync(page);
@@ -160,43 +140,12 @@ namespace ZENRERO.ViewModels
             }
         });
 
-        /// <summary>
-        /// Lists the address suggestions from 3 characters on, except for the place just picked.
-        /// </summary>
-        public Command FindPlaceCommand => new Command<string>(async (text) =>
-        {
-            if (text?.Length >= 3 && text != pickedPlace)
-            {
-                var result = await _placeService.GetResult(text);
-                // A later keystroke has started its own search.
-                if (text != SearchText)
-                    return;
-                Locations = new ObservableCollection<PlaceLocation>(result?.predictions?.Select(x => new PlaceLocation { Id = x.place_id, Location = x.description }) ?? new PlaceLocation[0]);
-                IsVisibleListView = Locations.Any();
-            }
-            else
-            {
-                IsVisibleListView = false;
-                Locations.Clear();
-            }
-        });
-
-        public Command PickPlaceCommand => new Command<PlaceLocation>(async (place) =>
-        {
-            var detail = await _placeService.GetResultDetail(place.Id);
-            pickedPlace = detail.Result.Name;
-            SearchText = detail.Result.Name;
-            latitude = detail.Result.Geometry.Location.Lat;
-            longitude = detail.Result.Geometry.Location.Lng;
-            PostalCode = detail.Result.AddressComponents.FirstOrDefault(x => x.Types.Contains("postal_code"))?.LongName;
-            IsVisibleListView = false;
-        });
+        string[] TagIds => (tags ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
         async Task ShowTags()
         {
             var all = await StoreManager.TagStore.GetItemsAsync(false, true);
-            var ids = (tags ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            TagsText = string.Join(", ", all.Where(x => ids.Contains(x.Id)).Select(x => x.Name));
+            TagsText = string.Join(", ", all.Where(x => TagIds.Contains(x.Id)).Select(x => x.Name));
         }
 
         public override async void Init(object initData)
@@ -214,8 +163,6 @@ namespace ZENRERO.ViewModels
             Mobile = contact.Mobile;
             Phone = contact.Phone;
             PostalCode = contact.ZipCode;
-            latitude = contact.Latitude;
-            longitude = contact.Longitude;
             Qualification = Qualifications.FirstOrDefault(x => x.ToLower() == (contact.Qualification ?? (isNew ? ContactQualification.lead.ToString() : null)));
             Weight = contact.Weight;
             tags = contact.Tags;

@@ -230,15 +230,21 @@ namespace ZENRERO.ViewModels
         /// A user picked in the popup becomes the opportunity's associated user; a dismissed popup
         /// changes nothing.
         /// </summary>
-        public Command UserCommand => new Command(async () =>
+        public Command UserCommand
         {
-            var picked = await ToastService.ShowSearchUser();
-            if (picked != null)
+            get
             {
-                user = picked;
-                UserName = picked.Name;
+                return new Command(async () =>
+                {
+                    var picked = await ToastService.ShowSearchUser();
+                    if (picked != null)
+                    {
+                        user = picked;
+                        UserName = picked.Name;
+                    }
+                });
             }
-        });
+        }
 
         public Command BackCommand
         {
@@ -399,6 +405,7 @@ namespace ZENRERO.ViewModels
                 Subject = Opportunity.Subject;
                 Amount = Opportunity.Amount;
                 Content = Opportunity.Content;
+                IsToggled = Opportunity.ContentHasRgpdData;
                 // Date is replaced only when a reminder exists, so otherwise it stays null.
                 if (Opportunity.ReminderAt.HasValue)
                 {

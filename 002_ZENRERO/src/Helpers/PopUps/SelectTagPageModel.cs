@@ -99,15 +99,6 @@ namespace ZENRERO.Helpers.PopUps
             }
         }
 
-        /// <summary>
-        /// Opened through FreshPageModelResolver: the list is filled from the tag store.
-        /// </summary>
-        public override void Init(object initData)
-        {
-            base.Init(initData);
-            PopulateList();
-        }
-
         private async void PopulateList()
         {
            var tags = await StoreManager.TagStore.GetItemsAsync();
