@@ -173,7 +173,6 @@ namespace Backend
             var places = input.Length < 3 ? Enumerable.Empty<JToken>() : Load("places").Where(x => Contains((string)x["description"], input));
             return (200, new JObject
             {
-                ["status"] = "OK",
                 ["predictions"] = new JArray(places.Select(x => new JObject
                 {
                     ["id"] = x["place_id"], ["place_id"] = x["place_id"], ["description"] = x["description"]
@@ -185,20 +184,17 @@ namespace Backend
         {
             var place = Load("places").FirstOrDefault(x => (string)x["place_id"] == placeId);
             if (place == null)
-                return (404, new JObject { ["status"] = "NOT_FOUND" });
+                return (404, null);
             var parts = new[] { "street_number", "route", "locality", "postal_code", "country" };
             return (200, new JObject
             {
-                ["status"] = "OK",
                 ["result"] = new JObject
                 {
-                    ["place_id"] = place["place_id"],
                     ["name"] = place["name"],
-                    ["formatted_address"] = place["street_number"] + " " + place["route"] + ", " + place["postal_code"] + " " + place["locality"] + ", " + place["country"],
                     ["geometry"] = new JObject { ["location"] = new JObject { ["lat"] = place["lat"], ["lng"] = place["lng"] } },
                     ["address_components"] = new JArray(parts.Select(p => new JObject
                     {
-                        ["long_name"] = place[p], ["short_name"] = place[p], ["types"] = new JArray(p)
+                        ["long_name"] = place[p], ["types"] = new JArray(p)
                     }))
                 }
             });

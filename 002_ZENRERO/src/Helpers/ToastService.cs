@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using FreshMvvm;
+using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using ZENRERO.Helpers.PopUps;
 using ZENRERO.Models.DataObjects;
@@ -70,10 +71,7 @@ namespace ZENRERO.Helpers
         public async Task<Contact> ShowSearchContact()
         {
             var page = (SearchContactPage)FreshPageModelResolver.ResolvePageModel<SearchContactPageModel>();
-            var closed = new TaskCompletionSource<bool>();
-            page.Disappearing += (sender, e) => closed.TrySetResult(true);
-            await PopupNavigation.Instance.PushAsync(page);
-            await closed.Task;
+            await ShowUntilClosed(page);
             return page.Result;
         }
 
@@ -84,11 +82,19 @@ namespace ZENRERO.Helpers
         public async Task<User> ShowSearchUser()
         {
             var page = (SearchUserPage)FreshPageModelResolver.ResolvePageModel<SearchUserPageModel>();
+            await ShowUntilClosed(page);
+            return page.Result;
+        }
+
+        /// <summary>
+        /// Opens the popup and completes once it has closed.
+        /// </summary>
+        public static async Task ShowUntilClosed(PopupPage page)
+        {
             var closed = new TaskCompletionSource<bool>();
             page.Disappearing += (sender, e) => closed.TrySetResult(true);
             await PopupNavigation.Instance.PushAsync(page);
             await closed.Task;
-            return page.Result;
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Rg.Plugins.Popup.Services;
 using ZENRERO.DataModels;
 using ZENRERO.Helpers;
 using ZENRERO.Helpers.PopUps;
@@ -126,12 +125,10 @@ namespace ZENRERO.ViewModels
         /// </summary>
         public Command TagCommand => new Command(async () =>
         {
-            var list = (await StoreManager.TagStore.GetItemsAsync(false, true)).Select(x => new TagListModel { Tag = x, IsSelected = TagIds.Contains(x.Id) }).ToList();
+            var ids = TagIds;
+            var list = (await StoreManager.TagStore.GetItemsAsync(false, true)).Select(x => new TagListModel { Tag = x, IsSelected = ids.Contains(x.Id) }).ToList();
             var page = new SelectTagPage { BindingContext = new SelectTagPageModel(list) };
-            var closed = new TaskCompletionSource<bool>();
-            page.Disappearing += (sender, e) => closed.TrySetResult(true);
-            await PopupNavigation.Instance.PushAsync(page);
-            await closed.Task;
+            await Helpers.ToastService.ShowUntilClosed(page);
             var result = ((SelectTagPageModel)page.BindingContext).Result;
             if (result != null)
             {
@@ -144,8 +141,9 @@ namespace ZENRERO.ViewModels
 
         async Task ShowTags()
         {
+            var ids = TagIds;
             var all = await StoreManager.TagStore.GetItemsAsync(false, true);
-            TagsText = string.Join(", ", all.Where(x => TagIds.Contains(x.Id)).Select(x => x.Name));
+            TagsText = string.Join(", ", all.Where(x => ids.Contains(x.Id)).Select(x => x.Name));
         }
 
         public override async void Init(object initData)
