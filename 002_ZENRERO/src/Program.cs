@@ -107,9 +107,8 @@ public static class Program
                                         }
                                         else
                                         {
-                                            // In three-colour mode index 3 is written as opaque
-                                            // black.
-                                            pixelColor = System.Drawing.Color.FromArgb(0xFF, 0, 0, 0);
+                                            // In three-colour mode index 3 is transparent.
+                                            pixelColor = System.Drawing.Color.FromArgb(0, 0, 0, 0);
                                         }
                                         break;
                                     // This case is never reached, because the value is masked to

@@ -260,7 +260,7 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
 					case "false":
 						return row => false;
 					case "datetime":
-						var date = DateTime.Parse(Next().Substring(1), CultureInfo.CurrentCulture);
+						var date = DateTime.Parse(Next().Substring(1), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 						return row => date;
 					case "substringof":
 						Expect("(");

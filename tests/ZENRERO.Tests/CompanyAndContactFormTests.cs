@@ -96,6 +96,21 @@ namespace ZENRERO.Tests
         }
 
         [Fact]
+        public void AStoredCompanyPickedInTheNewCompanyFormIsUpdatedNotCopied()
+        {
+            using var world = new AppWorld();
+            var form = NewCompany(world);
+            world.Choose = (title, buttons) => buttons.FirstOrDefault(b => b == "Garage du Centre") ?? buttons.Last();
+            world.Run(() => { form.CompanyLabel = "Garage"; form.CompanyCommand.Execute("Garage"); });
+            world.Until(() => form.CompanyDetails[0].Text == "contact@centre.fr");
+            world.Run(() => { form.CompanyDetails[0].Text = "accueil@centre.info"; form.SaveCommand.Execute(null); });
+            world.Until(() => world.Top<ContactListTab2PageModel>());
+            var companies = world.Run(() => new StoreManagerGen().CompanyStore.GetItemsAsync(false, true));
+            Assert.Equal(5, companies.Count());
+            Assert.Equal("accueil@centre.info", companies.Single(c => c.Id == "co2").Email);
+        }
+
+        [Fact]
         public void AddressPickedFromTheSuggestionsFillsPostalCodeTownAndCountryWhenOnline()
         {
             using var world = new AppWorld();
@@ -168,9 +183,21 @@ namespace ZENRERO.Tests
             world.Run(() => detail.ModifyCommand.Execute(null));
             var form = world.Until(() => world.Top<NewCompanyPageModel>() is NewCompanyPageModel m && m.CompanyDetails.Count == 10 ? m : null);
             Assert.Single(world.Run(() => world.App.MainPage.Navigation.ModalStack));
+            // An update from the register keeps email, phones and web; cancelled, it changes nothing.
+            string[] Kept() => world.Run(() => new[] { 0, 1, 3 }.Select(i => form.CompanyDetails[i].Text).ToArray());
+            var asked = world.Questions.Count;
+            world.Choose = (title, buttons) => buttons.FirstOrDefault(b => b == "Modifier Boulangerie Dupont depuis openData") ?? buttons.Last();
+            world.Run(() => form.CompanyCommand.Execute("Boulangerie Dupont"));
+            world.Until(() => world.Questions.Count == asked + 2);
+            Assert.Equal(new[] { "contact@dupont.fr", "04 72 00 00 01", "www.dupont.fr" }, Kept());
+            world.Choose = (title, buttons) => buttons.First(b => b.EndsWith("depuis openData") || b == "BOULANGERIE DUPONT");
+            world.Run(() => form.CompanyCommand.Execute("Boulangerie Dupont"));
+            world.Until(() => form.CompanyLabel == "BOULANGERIE DUPONT");
+            Assert.Equal(new[] { "contact@dupont.fr", "04 72 00 00 01", "www.dupont.fr" }, Kept());
             world.Run(() => { form.CompanyDetails[2].Text = "06 11 22 33 44"; form.SaveCommand.Execute(null); });
             world.Until(() => world.Top<CompanyDetailPageModel>() == detail && detail.MobileBarDisplay);
-            Assert.Equal("06 11 22 33 44", world.Run(() => new StoreManagerGen().CompanyStore.GetItemAsync("co1")).Mobile);
+            var stored = world.Run(() => new StoreManagerGen().CompanyStore.GetItemAsync("co1"));
+            Assert.Equal(("06 11 22 33 44", "contact@dupont.fr"), (stored.Mobile, stored.Email));
         }
 
         [Fact]
@@ -182,7 +209,7 @@ namespace ZENRERO.Tests
             Assert.Equal("Nouveau contact", form.Title);
             world.Run(() =>
             {
-                form.Firstname = "Zoé"; form.Lastname = "Martin"; form.Email = "zoe.martin@exemple.fr"; form.Mobile = "06 01 02 03 04";
+                form.Firstname = "Zoé"; form.Lastname = "Martin"; form.Email = "zoe.martin@exemple.info"; form.Mobile = "06 01 02 03 04";
                 form.Qualification = "Prospect"; form.Weight = 3; form.CollectSource = form.CollectSources.Single(s => s.Id == "cs2"); form.PostalCode = "69001";
             });
             // Ticks the tags on the popup and saves it; it opens again with them ticked, and a third one adds to them.
@@ -208,7 +235,7 @@ namespace ZENRERO.Tests
             world.Run(() => form.SaveCommand.Execute(null));
             world.Until(() => world.Top<ContactListTab2PageModel>());
             var row = world.Read("Contact").Single(c => (string)c["lastname"] == "Martin");
-            Assert.Equal(new[] { "Zoé", "zoe.martin@exemple.fr", "06 01 02 03 04", "69001", "prospect", "3", "cs2", "t1,t2,t4,", "u1", null },
+            Assert.Equal(new[] { "Zoé", "zoe.martin@exemple.info", "06 01 02 03 04", "69001", "prospect", "3", "cs2", "t1,t2,t4,", "u1", null },
                 new[] { "firstname", "email", "mobile", "zipCode", "qualification", "weight", "collectSourceId", "tags", "userId", "companyId" }.Select(k => (string)row[k]));
         }
 

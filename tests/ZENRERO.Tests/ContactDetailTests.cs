@@ -166,6 +166,40 @@ namespace ZENRERO.Tests
             Assert.Equal(("opportunity", opportunity.Id, "<b>Livraison</b><br />Gagnée<br />"), (note.Kind, note.ReferenceId, note.Content));
         }
 
+        [Fact]
+        public void WithoutStepsAndForAUserTheStoreDoesNotKnowAnOpportunityAsksForTheUserThenIsCreatedAndWon()
+        {
+            using var world = new AppWorld();
+            System.IO.File.WriteAllText(System.IO.Path.Combine(world.DataFolder, "OpportunityStep.json"), "[]");
+            world.Write("Credentials", new { email = "stagiaire@exemple.fr", password = "demo3", userId = "u9" });
+            world.Write("Contact", new { id = "x1", firstname = "Test", lastname = "Aubry" });
+            var detail = Open(world.SignIn("stagiaire@exemple.fr", "demo3"), "x1");
+            world.Choose = (title, buttons) => buttons.First(x => x == "Opportunité" || x == "Ok");
+            world.Run(() => detail.AddCommand.Execute(null));
+            var form = world.Until(() => world.Top<NewOpportunityPageModel>());
+            Assert.Empty(world.Until(() => form.Tabs));
+
+            world.Run(() => { form.Subject = "Livraison"; form.SaveCommand.Execute(null); });
+            world.Until(() => world.Questions.Count == 2);
+            Assert.Same(form, world.Top<NewOpportunityPageModel>());
+            world.Run(() => form.UserCommand.Execute(null));
+            var users = world.Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() as SearchUserPage);
+            world.Until(() => ((SearchUserPageModel)users.BindingContext).Users?.Count == 2);
+            world.Run(() => users.FindByName<ListView>("list").NotifyRowTapped(0, null));
+            world.Until(() => form.UserName == "Julien Bernard");
+            world.Run(() => form.SaveCommand.Execute(null));
+            Back(world, () => detail.DetailSource[1][0].Model is Opportunity);
+            var opportunity = (Opportunity)detail.DetailSource[1][0].Model;
+            Assert.Equal(("x1", "u2", null), (opportunity.ContactId, opportunity.UserId, opportunity.OpportunityStepId));
+
+            world.Run(() => detail.ModifyOpportunityCommand.Execute(opportunity));
+            var sheet = world.Until(() => world.Top<OpportunityDetailPageModel>());
+            world.Choose = (title, buttons) => buttons.First();
+            world.Run(() => sheet.TerminateCommand.Execute("won"));
+            Back(world, () => detail.DetailSource[1][0].CellModelType == ContactDetailCellModelType.Empty);
+            Assert.Equal("won", Stored(world, x => x.OpportunityStore.GetItemAsync(opportunity.Id)).State);
+        }
+
         /// <summary>The cell the list view makes for an item; a tap on one of its context actions.</summary>
         static Cell Cell(AppWorld world, int group, int index) => world.Run(() => ((ITemplatedItemsList<Cell>)((ListView)((Grid)((StackLayout)
             ((ContentPage)world.TopPage).Content).Children[0]).Children[0]).TemplatedItems).GetGroup(group)[index]);

@@ -147,6 +147,28 @@ namespace ZENRERO.Tests
         }
 
         [Fact]
+        public void AFilteredListPagesWithinItsFilterInAFrenchCulture()
+        {
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("fr-FR");
+            using var world = new AppWorld();
+            var checkedIn = DateTime.UtcNow.AddDays(-3);
+            world.Write("Contact", Enumerable.Range(0, 55).Select(i => (object)new { id = $"v{i:00}", lastname = "Zvert", firstname = $"v{i:00}", qualification = "lead", allowCheckin = true, lastCheckinAt = checkedIn })
+                .Append(new { id = "w", lastname = "Zvert", firstname = "w", qualification = "lead", allowCheckin = true }).ToArray());
+            var tab = Tab(world.SignIn());
+            Search(world, tab, "zvert");
+            var list = OpenFilters(world, tab);
+            Pick(world, list, "Check In", "Vert");
+            Apply(world, tab, list);
+            Assert.Equal(50, tab.Contacts.Count);
+            Assert.True(tab.IsLoadMore);
+
+            world.Run(() => tab.LoadMoreCommand.Execute(null));
+            world.Until(() => tab.Contacts.Count > 50);
+            Assert.Equal(Enumerable.Range(0, 55).Select(i => $"v{i:00}"), tab.Contacts.Select(c => c.Id).OrderBy(x => x, StringComparer.Ordinal));
+            Assert.False(tab.IsLoadMore);
+        }
+
+        [Fact]
         public void TeamAndCoworkerNarrowEachOtherAndBackClearsTheFilters()
         {
             using var world = new AppWorld();

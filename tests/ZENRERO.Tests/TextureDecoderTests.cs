@@ -69,8 +69,8 @@ namespace ZENRERO.Tests
             {
                 // color1 > color2: the two colours, then two thirds and one third of the way.
                 Red, Blue, Color.FromArgb(165, 0, 82), Color.FromArgb(82, 0, 165),
-                // Otherwise: the two colours, the midpoint, then black.
-                Blue, Red, Color.FromArgb(124, 0, 124), Black,
+                // Otherwise: the two colours, the midpoint, then transparent.
+                Blue, Red, Color.FromArgb(124, 0, 124), Color.FromArgb(0, 0, 0, 0),
             };
             for (int y = 0; y < 4; y++)
             {

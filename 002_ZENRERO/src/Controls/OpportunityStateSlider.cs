@@ -174,8 +174,9 @@ namespace ZENRERO.Controls
                 child.BackgroundColor = Color.White;
             }
 
-            // SelectedIndex must lie between 0 and Count - 1, so three tabs allow 0, 1 or 2.
-            var selectedElement = (Label)Container.Children[SelectedIndex];
+            // Only an index between 0 and Count - 1 is highlighted, so with three tabs 0, 1 or 2;
+            // any other (-1, or one past a shorter Tabs) leaves every label plain.
+            var selectedElement = SelectedIndex >= 0 && SelectedIndex < Container.Children.Count ? (Label)Container.Children[SelectedIndex] : null;
             if (selectedElement != null)
             {
                 selectedElement.TextColor = SelectedTextColor;

@@ -22,9 +22,6 @@ namespace ZENRERO.Pages
         {
             base.OnAppearing();
 
-            // OnAppearing runs each time the page is shown, so the old control is removed before a
-            // new one is added.
-            stk.Children.Clear();
             SegmentedControl.FormsPlugin.Abstractions.SegmentedControl segControl = new SegmentedControl.FormsPlugin.Abstractions.SegmentedControl
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -40,6 +37,9 @@ namespace ZENRERO.Pages
             // The wait gives the page model time to fill Tabs and Opportunity before the tabs are
             // built; if they are not ready by then, the control is added with no tabs.
             await Task.Delay(500);
+            // OnAppearing runs each time the page is shown, so the old control is removed before a
+            // new one is added; after the wait, so that two appearances close together leave one.
+            stk.Children.Clear();
             if ((BindingContext as NewOpportunityPageModel) != null && (BindingContext as NewOpportunityPageModel).Tabs != null)
             {
                 for (int i = 0; i < (BindingContext as NewOpportunityPageModel).Tabs.Count; i++)

@@ -17,9 +17,6 @@ namespace ZENRERO.Pages
             base.OnAppearing();
             base.OnAppearing();
 
-            // Each appearance builds a new control, so the previous one is removed first to avoid
-            // stacking duplicate tab bars.
-            stk.Children.Clear();
 			var segControl = new SegmentedControl.FormsPlugin.Abstractions.SegmentedControl()
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -32,7 +29,10 @@ namespace ZENRERO.Pages
 
             segControl.Children.Clear();
             await Task.Delay(500);
-
+            // Each appearance builds a new control, so the previous one is removed first to avoid
+            // stacking duplicate tab bars; after the wait, so that two appearances close together
+            // leave one.
+            stk.Children.Clear();
 
 
 			// With no page model or null Tabs, an empty control is still added.

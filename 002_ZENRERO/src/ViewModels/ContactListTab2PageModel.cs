@@ -164,9 +164,11 @@ namespace ZENRERO.ViewModels
                 {
                     await CoreMethods.PushPageModel<ContactListDetailPageModel>(obj as Contact);
 
-                    // The subscription is added once the detail page has been pushed. When that
-                    // page sends back an edited contact, it replaces the entry with the same Id in
-                    // place; a contact that is not in Contacts (IndexOf gives -1) changes nothing.
+                    // The subscription is added once the detail page has been pushed, in place of
+                    // the one an earlier tap added. When that page sends back an edited contact, it
+                    // replaces the entry with the same Id in place; a contact that is not in
+                    // Contacts (IndexOf gives -1) changes nothing.
+                    MessagingCenter.Unsubscribe<ContactListDetailPageModel, Contact>(this, "ReloadContacts");
                     MessagingCenter.Subscribe<ContactListDetailPageModel, Contact>(this, "ReloadContacts", (sender, arg) =>
                     {
                         var contactObj = Contacts.FirstOrDefault(c => c.Id == arg.Id);
@@ -590,11 +592,14 @@ namespace ZENRERO.ViewModels
                                 }
                                 else
                                 {
+                                    _contacts = null;
                                     contactCount = 0;
                                 }
                             }
 
-                            if (_contacts != null || !_contacts.Any())
+                            // A missing or empty page shows the error instead of appending the
+                            // previous one again.
+                            if (_contacts != null && _contacts.Any())
                             {
                                 IsEmpty = false;
 

@@ -37,7 +37,7 @@ namespace ZENRERO.ViewModels
             });
 
         /// <summary>
-        /// SelectedFilters keep the items' order, so "Tous" comes first, as ContactStore expects.
+        /// SelectedFilters keep the items' order, so "Tous" comes first.
         /// </summary>
         public Command ValidateCommand =>
             new Command(async () =>

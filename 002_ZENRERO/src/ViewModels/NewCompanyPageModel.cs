@@ -182,7 +182,7 @@ namespace ZENRERO.ViewModels
             {
                 return new Command(async () =>
                 {
-                    if (!string.IsNullOrEmpty(CompanyDetails[0].Text) && !(new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Match(CompanyDetails[0].Text).Success))
+                    if (!string.IsNullOrEmpty(CompanyDetails[0].Text) && !(new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$").Match(CompanyDetails[0].Text).Success))
                     {
                         await CoreMethods.DisplayAlert("Erreur", "L'email n'est pas au bon format. Merci de corriger", "Ok");
                     }
@@ -192,12 +192,11 @@ namespace ZENRERO.ViewModels
                         // empty.
                         if (!string.IsNullOrWhiteSpace(CompanyLabel))
                         {
-                            // Existedcompany is set only in Init, so picking an existing record
-                            // from search in create mode still inserts a new company instead of
-                            // updating that record.
-                            if (Existedcompany != null)
+                            // Existedcompany is set only in Init; a stored company picked from the
+                            // search in create mode (CompanyAzure) is updated as well, not copied.
+                            if (Existedcompany != null || CompanyAzure != null)
                             {
-                                await UpdateCompany(Existedcompany);
+                                await UpdateCompany(Existedcompany ?? CompanyAzure);
                             }
                             else
                             {
@@ -237,10 +236,12 @@ namespace ZENRERO.ViewModels
         });
 
         /// <summary>
-        /// Clears address and all ten detail slots. CompanyLabel and CompanyDetectedLabel are kept.
+        /// Clears address, all ten detail slots and the stored company picked from the search.
+        /// CompanyLabel and CompanyDetectedLabel are kept.
         /// </summary>
         private void ResetCompany()
         {
+            CompanyAzure = null;
             SearchText = null;
             PostalCode = null;
             Locality = null;
@@ -287,9 +288,8 @@ namespace ZENRERO.ViewModels
             else if (action == $"Ajouter la société {obj} depuis openData")
             {
                 ResetCompany();
-                // ResetCompany has just run but does not clear CompanyLabel, so the registry
-                // search uses the current label and not obj.
-                var resultsOpenData = await StoreManager.CompanyStore.SearchCompanyFromOpenData(CompanyLabel);
+                // The registry is searched for the typed text.
+                var resultsOpenData = await StoreManager.CompanyStore.SearchCompanyFromOpenData(obj);
                 if (resultsOpenData != null && resultsOpenData.Any())
                 {
                     var actionsOpenData = resultsOpenData.Select(res => { return res.Name; }).ToList();
@@ -359,9 +359,8 @@ namespace ZENRERO.ViewModels
             }
             if (action == $"Modifier {CompanyDetectedLabel} depuis openData")
             {
-                // Fields are cleared before the search, so cancelling the registry list leaves the
-                // form empty.
-                ResetCompany();
+                // The fields stay as they are: a picked result replaces the address and slots 4-9,
+                // and email, phones and web are kept; cancelling changes nothing.
                 var resultsOpenData = await StoreManager.CompanyStore.SearchCompanyFromOpenData(CompanyLabel);
                 if (resultsOpenData != null && resultsOpenData.Any())
                 {
@@ -440,10 +439,11 @@ namespace ZENRERO.ViewModels
             try
             {
                 // The token applies only to starting Task.Run. Once running, the returned service
-                // task is awaited without being cancelled.
+                // task is awaited without being cancelled, so a result that comes back after a
+                // newer search has cancelled this one is dropped.
                 var autocompleteResult = await Task.Run(() => getResult, onCancel.Token);
 
-                if (autocompleteResult != null)
+                if (autocompleteResult != null && !onCancel.IsCancellationRequested)
                 {
                     // Clearing first makes the duplicate filter below compare only against items
                     // added in this same batch, so it drops repeated place ids inside one result.
@@ -614,7 +614,8 @@ namespace ZENRERO.ViewModels
             ToastService.HideLoading();
             if (success)
             {
-                await CoreMethods.PopPageModel(Company, true, true);
+                // Popped as BackCommand does: the contact list opened it without modal animation.
+                await CoreMethods.PopPageModel(Company, !(PreviousPageModel is ContactListTab2PageModel), true);
             }
 
             else

@@ -84,7 +84,7 @@ namespace ZENRERO.ViewModels
 
         public Command SaveCommand => new Command(async () =>
         {
-            if (!string.IsNullOrEmpty(Email) && !(new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Match(Email).Success))
+            if (!string.IsNullOrEmpty(Email) && !(new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$").Match(Email).Success))
             {
                 await CoreMethods.DisplayAlert("Erreur", "L'email n'est pas au bon format. Merci de corriger", "Ok");
                 return;

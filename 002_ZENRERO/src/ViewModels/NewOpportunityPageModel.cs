@@ -270,23 +270,24 @@ namespace ZENRERO.ViewModels
                         ToastService.ShowLoading();
                         if (Opportunity == null) // Then it's a creation
                         {
-                            // A contact is required only when creating. An update keeps the stored
-                            // contact unless a new one was picked.
-                            if (contact == null)
+                            // A contact and a user are required only when creating. An update
+                            // keeps the stored contact unless a new one was picked, and the stored
+                            // user while none is known.
+                            if (contact == null || user == null)
                             {
                                 await CoreMethods.DisplayAlert(AppResources.Alert, AppResources.EnterAllDetails, AppResources.Ok);
                                 ToastService.HideLoading();
                                 return;
                             }
-                            // The step is taken from the tab at SelectedIndex, so Tabs must
-                            // already have been filled by Init.
+                            // The step is taken from the tab at SelectedIndex; with no steps there
+                            // is no tab, and no step.
                             var opp = new Opportunity
                             {
                                 Subject = Subject,
                                 Content = Content,
                                 State = State.inProgress.ToString(),
-                                OpportunityStepId = Tabs[SelectedIndex].OpportunityStepId,
-                                OpportunityStepName = Tabs[SelectedIndex].OpportunityStepName,
+                                OpportunityStepId = Tabs?.ElementAtOrDefault(SelectedIndex)?.OpportunityStepId,
+                                OpportunityStepName = Tabs?.ElementAtOrDefault(SelectedIndex)?.OpportunityStepName,
                                 ReminderAt = Date,
                                 ContactId = contact.Id,
                                 ContactFirstname = contact.Firstname,
@@ -326,14 +327,17 @@ namespace ZENRERO.ViewModels
                             if (!Amount.HasValue)
                                 Amount = 0;
                             Opportunity.Amount = Amount;
-                            Opportunity.OpportunityStepId = Tabs[SelectedIndex].OpportunityStepId;
-                            Opportunity.OpportunityStepName = Tabs[SelectedIndex].OpportunityStepName;
+                            Opportunity.OpportunityStepId = Tabs?.ElementAtOrDefault(SelectedIndex)?.OpportunityStepId;
+                            Opportunity.OpportunityStepName = Tabs?.ElementAtOrDefault(SelectedIndex)?.OpportunityStepName;
                             Opportunity.ReminderAt = Date;
                             // Each update makes the current user the owner, replacing whoever was
                             // stored before.
-                            Opportunity.UserId = user.Id;
-                            Opportunity.UserFirstname = user.Firstname;
-                            Opportunity.UserLastname = user.Lastname;
+                            if (user != null)
+                            {
+                                Opportunity.UserId = user.Id;
+                                Opportunity.UserFirstname = user.Firstname;
+                                Opportunity.UserLastname = user.Lastname;
+                            }
                             // DoneAt is cleared on every save, both create and update.
                             Opportunity.DoneAt = null;
                             Opportunity.ContentHasRgpdData = this.IsToggled;
@@ -396,7 +400,8 @@ namespace ZENRERO.ViewModels
         {
             base.Init(initData);
             var titles = await GetTabs();
-            Tabs = new ObservableCollection<Tab>(titles);
+            // No steps give no tabs.
+            Tabs = new ObservableCollection<Tab>(titles ?? new List<Tab>());
             IsContactChoiceDisplayed = true;
             if (initData is Opportunity)
             {

@@ -69,13 +69,16 @@ namespace ZENRERO.ViewModels
         public async Task LoadData()
         {
             IsLoading = true;
-            // Both are cleared before fetching, so the list shows nothing while loading.
+            // Both are cleared before fetching, so the list shows nothing while loading, and no
+            // next page is asked for until this one is known.
             notificationList = null;
             Notifications = null;
+            IsLoadMore = false;
             notificationList = await StoreManager.NotificationStore.GetNotificationsByUserId(Settings.UserId);
             // TotalCount is the count of all matching notifications, not the page size. For
-            // example, 45 in total with 20 returned means more can be loaded.
-            var numberTotalOfItems = (notificationList as IQueryResultEnumerable<Notification>).TotalCount;
+            // example, 45 in total with 20 returned means more can be loaded. A result without
+            // one (null included) counts as no total.
+            var numberTotalOfItems = (notificationList as IQueryResultEnumerable<Notification>)?.TotalCount;
 
             if (notificationList != null && notificationList.Any())
             {
@@ -118,7 +121,7 @@ namespace ZENRERO.ViewModels
                     // Skips as many items as are already shown, so the request continues after the
                     // last one.
                     notificationList = await StoreManager.NotificationStore.GetNextNotificationsByUserId(Notifications.Count, Settings.UserId);
-                    var numberTotalOfItems = (notificationList as IQueryResultEnumerable<Notification>).TotalCount;
+                    var numberTotalOfItems = (notificationList as IQueryResultEnumerable<Notification>)?.TotalCount;
 
                     if (notificationList != null && notificationList.Any())
                     {

@@ -248,10 +248,10 @@ namespace ZENRERO.ViewModels
                 // DoneAt.
                 Opportunity.DoneAt = System.DateTime.Now;
                 Opportunity.Amount = Amount;
-                // The step of the currently selected tab is saved with the closing, so
-                // SelectedIndex must be a valid position in Tabs.
-                Opportunity.OpportunityStepId = Tabs[SelectedIndex].OpportunityStepId;
-                Opportunity.OpportunityStepName = Tabs[SelectedIndex].OpportunityStepName;
+                // The step of the currently selected tab is saved with the closing; with no
+                // steps there is no tab, and no step.
+                Opportunity.OpportunityStepId = Tabs.ElementAtOrDefault(SelectedIndex)?.OpportunityStepId;
+                Opportunity.OpportunityStepName = Tabs.ElementAtOrDefault(SelectedIndex)?.OpportunityStepName;
                 // The summary note is written only when the update reports success, while the page
                 // is popped after confirmation whatever the result.
                 if (await StoreManager.OpportunityStore.UpdateAsync(Opportunity))
@@ -326,10 +326,9 @@ namespace ZENRERO.ViewModels
             if (deleteQuestion)
             {
                 await StoreManager.OpportunityStore.RemoveAsync(Opportunity);
+                // The page is popped with null once the deletion is confirmed.
+                await CoreMethods.PopPageModel(null, false, true);
             }
-            
-            // The page is popped with null whether or not the user confirmed the deletion.
-            await CoreMethods.PopPageModel(null, false, true);
         });
         
         /// <inheritdoc />
@@ -355,10 +354,13 @@ namespace ZENRERO.ViewModels
             base.Init(initData);
 
             var tabTuple = await GetTabs();
-            Tabs = new ObservableCollection<Tab>(tabTuple);
+            // No steps give no tabs.
+            Tabs = new ObservableCollection<Tab>(tabTuple ?? new List<Tab>());
             if (initData as Opportunity != null && (Opportunity)initData != null)
             {
                 Opportunity = (Opportunity)initData;
+                // The view may have appeared before the steps came, so the tab is chosen here too.
+                SelectedIndex = System.Math.Max(0, Tabs.ToList().FindIndex(x => x.OpportunityStepId == Opportunity.OpportunityStepId));
                 Subject = Opportunity.Subject;
                 ContactName = Opportunity.ContactName;
                 Content = Opportunity.Content;
@@ -370,6 +372,12 @@ namespace ZENRERO.ViewModels
         protected override void ViewIsAppearing(object sender, System.EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
+
+            // Until Init has loaded the tabs and the opportunity there is nothing to select.
+            if (Tabs == null || Opportunity == null)
+            {
+                return;
+            }
 
             // If no tab matches the opportunity's step, SelectedIndex keeps its previous value.
             for (var i = 0; i < Tabs.Count; i++)

@@ -308,6 +308,11 @@ namespace ZENRERO.Helpers.PopUps
                     IsLoadMore = false;
                 }
             }
+            else
+            {
+                // Nothing is loaded, so there is no page to follow.
+                IsLoadMore = false;
+            }
 
             // Users is always rebuilt as a non-null collection, empty when nothing was returned.
             Users = new ObservableCollection<User>(_users ?? new List<User>());
@@ -360,6 +365,7 @@ namespace ZENRERO.Helpers.PopUps
                             }
                             else
                             {
+                                _users = null;
                                 total = 0;
                                 IsResultAvailable = false;
                             }

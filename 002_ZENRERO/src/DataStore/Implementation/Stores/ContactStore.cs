@@ -236,10 +236,8 @@ namespace ZENRERO.DataStore.Implementation.Stores
 								}
 								else
 								{
-									// This branch ignores i, so it writes no leading " or ". If
-									// "Tous" is not the first selection, it is appended directly
-									// after the previous clause.
-									query += "(qualification eq '" + ContactQualification.lead.ToString() + "') or ";
+									// After an earlier selection the group is joined with " or ".
+									query += (i == 0 ? "" : " or ") + "(qualification eq '" + ContactQualification.lead.ToString() + "') or ";
 									query += "(qualification eq '" + ContactQualification.prospect.ToString() + "') or ";
 									query += "(qualification eq '" + ContactQualification.client.ToString() + "') or ";
 									query += "(qualification eq '" + ContactQualification.autres.ToString() + "') ";
@@ -303,33 +301,35 @@ namespace ZENRERO.DataStore.Implementation.Stores
 										// qualification. For example, with a lead first duration
 										// of 7, a lead checked in 3 days ago is Vert.
 										case "Vert":
-											// The timestamps come from separate DateTime.UtcNow
+											// The timestamps are written in the invariant ISO form
+											// ("s") that OData datetime literals take, whatever the
+											// device's culture. They come from separate DateTime.UtcNow
 											// calls while the string is built, so adjacent
 											// boundaries can differ by a few ticks.
-											query += " (allowCheckin eq 1 and lastCheckinAt ne null and lastCheckinAt lt datetime'" + DateTime.UtcNow + "' and ( (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration) + "' and qualification eq 'lead')" +
-												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration) + "' and qualification eq 'prospect')" +
-												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration) + "' and qualification eq 'client')" +
-												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration) + "' and qualification eq 'autres') ))";
+											query += " (allowCheckin eq 1 and lastCheckinAt ne null and lastCheckinAt lt datetime'" + DateTime.UtcNow.ToString("s") + "' and ( (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration).ToString("s") + "' and qualification eq 'lead')" +
+												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration).ToString("s") + "' and qualification eq 'prospect')" +
+												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration).ToString("s") + "' and qualification eq 'client')" +
+												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration).ToString("s") + "' and qualification eq 'autres') ))";
 											break;
 										// Orange means the last check-in falls between (now -
 										// first - second) and (now - first). For example, with
 										// lead durations 7 and 14, this is a check-in from 7 to 21
 										// days ago.
 										case "Orange":
-											query += " (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)) + "' and qualification eq 'lead')" +
-												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)) + "' and qualification eq 'prospect')" +
-												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration)) + "' and qualification eq 'client')" +
-												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration)) + "' and qualification eq 'autres') ))";
+											query += " (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)).ToString("s") + "' and qualification eq 'lead')" +
+												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)).ToString("s") + "' and qualification eq 'prospect')" +
+												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration)).ToString("s") + "' and qualification eq 'client')" +
+												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration)).ToString("s") + "' and qualification eq 'autres') ))";
 											break;
 										// Rouge means the last check-in is at or before (now -
 										// first - second). With lead durations 7 and 14, this is
 										// 21 days or more ago. Because it uses "le", the 21-day
 										// boundary itself counts as Rouge.
 										case "Rouge":
-											query += " (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)) + "' and qualification eq 'lead')" +
-												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)) + "' and qualification eq 'prospect')" +
-												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration))+ "' and qualification eq 'client')" +
-												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration))+ "' and qualification eq 'autres') ))";
+											query += " (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)).ToString("s") + "' and qualification eq 'lead')" +
+												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)).ToString("s") + "' and qualification eq 'prospect')" +
+												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration)).ToString("s")+ "' and qualification eq 'client')" +
+												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration)).ToString("s")+ "' and qualification eq 'autres') ))";
 											break;
 										// "Tous" is handled only when it is the first selection.
 										// In the branch for later selections it falls through to
@@ -349,22 +349,22 @@ namespace ZENRERO.DataStore.Implementation.Stores
 											query += " or (allowCheckin eq 1 and lastCheckinAt eq null)";
 											break;
 										case "Vert":
-											query += " or (allowCheckin eq 1 and lastCheckinAt ne null and lastCheckinAt lt datetime'" + DateTime.UtcNow + "' and ( (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration) + "' and qualification eq 'lead')" +
-												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration) + "' and qualification eq 'prospect')" +
-												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration) + "' and qualification eq 'client')" +
-												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration) + "' and qualification eq 'autres') ))";
+											query += " or (allowCheckin eq 1 and lastCheckinAt ne null and lastCheckinAt lt datetime'" + DateTime.UtcNow.ToString("s") + "' and ( (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration).ToString("s") + "' and qualification eq 'lead')" +
+												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration).ToString("s") + "' and qualification eq 'prospect')" +
+												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration).ToString("s") + "' and qualification eq 'client')" +
+												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration).ToString("s") + "' and qualification eq 'autres') ))";
 											break;
 										case "Orange":
-											query += " or (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration))+ "' and qualification eq 'lead')" +
-												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration))+ "' and qualification eq 'prospect')" +
-												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration))+ "' and qualification eq 'client')" +
-												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration))+ "' and qualification eq 'autres') ))";
+											query += " or (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)).ToString("s")+ "' and qualification eq 'lead')" +
+												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)).ToString("s")+ "' and qualification eq 'prospect')" +
+												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration)).ToString("s")+ "' and qualification eq 'client')" +
+												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration)).ToString("s")+ "' and qualification eq 'autres') ))";
 											break;
 										case "Rouge":
-											query += " or (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)) + "' and qualification eq 'lead')" +
-												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)) + "' and qualification eq 'prospect')" +
-												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration))+ "' and qualification eq 'client')" +
-												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration))+ "' and qualification eq 'autres') ))";
+											query += " or (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)).ToString("s") + "' and qualification eq 'lead')" +
+												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)).ToString("s") + "' and qualification eq 'prospect')" +
+												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration)).ToString("s")+ "' and qualification eq 'client')" +
+												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration)).ToString("s")+ "' and qualification eq 'autres') ))";
 											break;
 										default:
 											break;
@@ -601,7 +601,7 @@ namespace ZENRERO.DataStore.Implementation.Stores
 								}
 								else
 								{
-									query += "(qualification eq '" + ContactQualification.lead.ToString() + "') or ";
+									query += (i == 0 ? "" : " or ") + "(qualification eq '" + ContactQualification.lead.ToString() + "') or ";
 									query += "(qualification eq '" + ContactQualification.prospect.ToString() + "') or ";
 									query += "(qualification eq '" + ContactQualification.client.ToString() + "') or ";
 									query += "(qualification eq '" + ContactQualification.autres.ToString() + "') ";
@@ -654,22 +654,22 @@ namespace ZENRERO.DataStore.Implementation.Stores
 											query += " (allowCheckin eq 1 and lastCheckinAt eq null)";
 											break;
 										case "Vert":
-											query += " (allowCheckin eq 1 and lastCheckinAt ne null and lastCheckinAt lt datetime'" + DateTime.UtcNow + "' and ( (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration) + "' and qualification eq 'lead')" +
-												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration) + "' and qualification eq 'prospect')" +
-												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration) + "' and qualification eq 'client')" +
-												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration) + "' and qualification eq 'autres') ))";
+											query += " (allowCheckin eq 1 and lastCheckinAt ne null and lastCheckinAt lt datetime'" + DateTime.UtcNow.ToString("s") + "' and ( (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration).ToString("s") + "' and qualification eq 'lead')" +
+												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration).ToString("s") + "' and qualification eq 'prospect')" +
+												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration).ToString("s") + "' and qualification eq 'client')" +
+												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration).ToString("s") + "' and qualification eq 'autres') ))";
 											break;
 										case "Orange":
-											query += " (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)) + "' and qualification eq 'lead')" +
-												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)) + "' and qualification eq 'prospect')" +
-												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration)) + "' and qualification eq 'client')" +
-												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration)) + "' and qualification eq 'autres') ))";
+											query += " (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)).ToString("s") + "' and qualification eq 'lead')" +
+												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)).ToString("s") + "' and qualification eq 'prospect')" +
+												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration)).ToString("s") + "' and qualification eq 'client')" +
+												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration)).ToString("s") + "' and qualification eq 'autres') ))";
 											break;
 										case "Rouge":
-											query += " (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)) + "' and qualification eq 'lead')" +
-												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)) + "' and qualification eq 'prospect')" +
-												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration)) + "' and qualification eq 'client')" +
-												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration)) + "' and qualification eq 'autres') ))";
+											query += " (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)).ToString("s") + "' and qualification eq 'lead')" +
+												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)).ToString("s") + "' and qualification eq 'prospect')" +
+												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration)).ToString("s") + "' and qualification eq 'client')" +
+												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration)).ToString("s") + "' and qualification eq 'autres') ))";
 											break;
 										case "Tous":
 											query += " (allowCheckin eq 1)";
@@ -686,22 +686,22 @@ namespace ZENRERO.DataStore.Implementation.Stores
 											query += " or (allowCheckin eq 1 and lastCheckinAt eq null)";
 											break;
 										case "Vert":
-											query += " or (allowCheckin eq 1 and lastCheckinAt ne null and lastCheckinAt lt datetime'" + DateTime.UtcNow + "' and ( (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration) + "' and qualification eq 'lead')" +
-												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration) + "' and qualification eq 'prospect')" +
-												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration) + "' and qualification eq 'client')" +
-												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration) + "' and qualification eq 'autres') ))";
+											query += " or (allowCheckin eq 1 and lastCheckinAt ne null and lastCheckinAt lt datetime'" + DateTime.UtcNow.ToString("s") + "' and ( (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration).ToString("s") + "' and qualification eq 'lead')" +
+												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration).ToString("s") + "' and qualification eq 'prospect')" +
+												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration).ToString("s") + "' and qualification eq 'client')" +
+												"or (lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration).ToString("s") + "' and qualification eq 'autres') ))";
 											break;
 										case "Orange":
-											query += " or (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)) + "' and qualification eq 'lead')" +
-												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)) + "' and qualification eq 'prospect')" +
-												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration)) + "' and qualification eq 'client')" +
-												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration) + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration)) + "' and qualification eq 'autres') ))";
+											query += " or (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinLeadDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)).ToString("s") + "' and qualification eq 'lead')" +
+												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinProspectDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)).ToString("s") + "' and qualification eq 'prospect')" +
+												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinClientDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration)).ToString("s") + "' and qualification eq 'client')" +
+												" or (lastCheckinAt lt datetime'" + DateTime.UtcNow.AddDays(-FirstCheckinOtherDuration).ToString("s") + "' and lastCheckinAt gt datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration)).ToString("s") + "' and qualification eq 'autres') ))";
 											break;
 										case "Rouge":
-											query += " or (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)) + "' and qualification eq 'lead')" +
-												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)) + "' and qualification eq 'prospect')" +
-												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration)) + "' and qualification eq 'client')" +
-												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration)) + "' and qualification eq 'autres') ))";
+											query += " or (allowCheckin eq 1 and lastCheckinAt ne null and ( (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinLeadDuration + SecondCheckinLeadDuration)).ToString("s") + "' and qualification eq 'lead')" +
+												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinProspectDuration + SecondCheckinProspectDuration)).ToString("s") + "' and qualification eq 'prospect')" +
+												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinClientDuration + SecondCheckinClientDuration)).ToString("s") + "' and qualification eq 'client')" +
+												"or (lastCheckinAt le datetime'" + DateTime.UtcNow.AddDays(-(FirstCheckinOtherDuration + SecondCheckinOtherDuration)).ToString("s") + "' and qualification eq 'autres') ))";
 											break;
 										default:
 											break;
