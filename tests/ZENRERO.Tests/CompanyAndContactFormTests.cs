@@ -50,14 +50,14 @@ namespace ZENRERO.Tests
         static IEnumerable<Element> All(Element element) =>
             new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All));
 
-        /// <summary>Types in the page's address entry as a keyboard does; online, picks the only suggestion.</summary>
-        static bool PickAddress(AppWorld world, string listName)
+        /// <summary>Types in the page's address entry as a keyboard does; online, picks the only suggestion, if one is found.</summary>
+        static bool PickAddress(AppWorld world, string listName, bool found = true)
         {
             var page = world.TopPage;
             var entry = world.Run(() => All(page).OfType<BorderlessEntry>().Single(e => e.Placeholder == "Adresse"));
             world.Run(() => { entry.Text = "1"; entry.Text = "10 rue de la"; });
             var list = world.Run(() => page.FindByName<ListView>(listName));
-            if (Connectivity.NetworkAccess != NetworkAccess.Internet)
+            if (Connectivity.NetworkAccess != NetworkAccess.Internet || !found)
             {
                 Thread.Sleep(1500);
                 Assert.Empty(world.Run(() => ((IEnumerable<PlaceLocation>)list.ItemsSource).ToList()));
@@ -120,6 +120,16 @@ namespace ZENRERO.Tests
                 world.Until(() => form.PostalCode == "69001");
                 Assert.Equal(new[] { "10 Rue de la République", "Lyon", "France" }, new[] { form.SearchText, form.Locality, form.Country });
             }
+        }
+
+        [Fact]
+        public void AFailedAddressSearchLeavesTheFormAsItIs()
+        {
+            using var world = new AppWorld();
+            System.IO.File.WriteAllText(System.IO.Path.Combine(world.DataFolder, "places.json"), "?");
+            var form = NewCompany(world);
+            Assert.False(PickAddress(world, "listPro", false));
+            Assert.Same(form, world.Top<NewCompanyPageModel>());
         }
 
         [Theory]

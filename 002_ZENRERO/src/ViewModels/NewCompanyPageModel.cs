@@ -459,6 +459,10 @@ namespace ZENRERO.ViewModels
             {
                 // User kept typing, and we cancelled the last search
             }
+            catch (Exception)
+            {
+                // The search failed (no network, server error): the suggestions stay as they are.
+            }
         }
 
         /// <summary>
