@@ -67,8 +67,9 @@ namespace ZENRERO.Tests
         public void RowsShowTheTagLayoutButForImportAndATapOnAContactNotificationOpensItsContact()
         {
             using var world = new AppWorld();
+            world.Write("Notification", new { id = "nt6", userId = "u1", content = "Contact supprimé", kind = "contact", referenceKind = "contact", referenceId = "absent", createdAt = "2026-11-01T01:00:00Z" });
             var page = OpenTab(world);
-            var model = Loaded(world, page, 4);
+            var model = Loaded(world, page, 5);
             var list = page.FindByName<ListView>("list");
             for (int i = 0; i < model.Notifications.Count; i++)
             {
@@ -79,7 +80,9 @@ namespace ZENRERO.Tests
             }
 
             int Row(string id) => model.Notifications.ToList().FindIndex(n => n.Notification.Id == id);
+            // Neither an import nor a contact that is no longer stored opens a page.
             world.Run(() => list.NotifyRowTapped(Row("nt4"), list.TemplatedItems[Row("nt4")]));
+            world.Run(() => list.NotifyRowTapped(Row("nt6"), list.TemplatedItems[Row("nt6")]));
             Assert.Same(model, world.Top<NotificationsTabPageModel>());
             world.Run(() => list.NotifyRowTapped(Row("nt2"), list.TemplatedItems[Row("nt2")]));
             var detail = world.Until(() => world.Top<ContactListDetailPageModel>());

@@ -52,11 +52,13 @@ namespace ZENRERO.ViewModels
             {
                 return new Command<NotificationModel>(async (obj) =>
                 {
-                    // Only contact notifications open a page. Other kinds are ignored.
+                    // Only contact notifications open a page, and only while the contact is
+                    // stored. Other kinds are ignored.
                     if (obj.Notification.ReferenceKind == "contact")
                     {
                         var contact = await StoreManager.ContactStore.GetItemAsync(obj.Notification.ReferenceId);
-                        await CoreMethods.PushPageModel<ContactListDetailPageModel>(contact);
+                        if (contact != null)
+                            await CoreMethods.PushPageModel<ContactListDetailPageModel>(contact);
                     }
                 });
             }
