@@ -99,7 +99,7 @@ namespace ZENRERO.Tests
                 cell.Command.Execute(cell.CommandParameter);
             });
             Back(world, () => detail.DetailSource[2].Count == 3);
-            var checkin = Stored(world, x => x.CheckinStore.GetLastestCheckinByContactId("x1"));
+            var checkin = Stored(world, x => x.CheckinStore.GetLatestCheckinByContactId("x1"));
             Assert.Equal(("ct4", "u1"), (checkin.CheckinTypeId, checkin.UserId));
             Assert.True(Stored(world, x => x.ContactStore.GetItemAsync("x1")).LastCheckinAt > DateTime.Now.AddMinutes(-1) && detail.Contact.LastCheckinAt != null);
             var note = (Note)detail.DetailSource[2][0].Model;

@@ -10,6 +10,6 @@ namespace ZENRERO.DataStore.Abstraction.Stores
         /// <summary>
         /// Returns a single check-in for one contact id, unlike the list above.
         /// </summary>
-        Task<Checkin> GetLastestCheckinByContactId(string id);
+        Task<Checkin> GetLatestCheckinByContactId(string id);
     }
 }

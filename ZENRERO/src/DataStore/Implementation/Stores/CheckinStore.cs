@@ -22,7 +22,7 @@ namespace ZENRERO.DataStore.Implementation.Stores
 		/// <summary>
 		/// null when the contact has no check-in.
 		/// </summary>
-		public async Task<Checkin> GetLastestCheckinByContactId(string id)
+		public async Task<Checkin> GetLatestCheckinByContactId(string id)
 		{
 			await InitializeStore().ConfigureAwait(false);
 			var items = await Table.Where(x => x.ContactId == id).OrderByDescending(x => x.DoneAt).Take(1).ToListAsync().ConfigureAwait(false);

@@ -198,13 +198,13 @@ namespace ZENRERO.DataStore.Implementation.Stores
 								// and "dup" both have to match somewhere for a contact to be kept.
 								if (i == 0)
 								{
-									query += "((substringof('" + category.SelectedFilters[i].PropertyName.ToString() + "', lastname) eq true)";
-									query += "or (substringof('" + category.SelectedFilters[i].PropertyName.ToString() + "', firstname) eq true))";
+									query += "((substringof('" + category.SelectedFilters[i].PropertyName + "', lastname) eq true)";
+									query += "or (substringof('" + category.SelectedFilters[i].PropertyName + "', firstname) eq true))";
 								}
 								else
 								{
-									query += " and ((substringof('" + category.SelectedFilters[i].PropertyName.ToString() + "', lastname) eq true)";
-									query += " or (substringof('" + category.SelectedFilters[i].PropertyName.ToString() + "', firstname) eq true))";
+									query += " and ((substringof('" + category.SelectedFilters[i].PropertyName + "', lastname) eq true)";
+									query += " or (substringof('" + category.SelectedFilters[i].PropertyName + "', firstname) eq true))";
 								}
 							}
 							query += ")";
@@ -223,15 +223,15 @@ namespace ZENRERO.DataStore.Implementation.Stores
 								// "Tous" expands to all four qualification values instead of
 								// removing the clause. Any other label is lowercased so it matches
 								// the stored qualification values.
-								if (category.SelectedFilters[i].PropertyName.ToString() != "Tous")
+								if (category.SelectedFilters[i].PropertyName != "Tous")
 								{
 									if (i == 0)
 									{
-										query += "(qualification eq '" + category.SelectedFilters[i].PropertyName.ToString().ToLower() + "')";
+										query += "(qualification eq '" + category.SelectedFilters[i].PropertyName.ToLower() + "')";
 									}
 									else
 									{
-										query += " or (qualification eq '" + category.SelectedFilters[i].PropertyName.ToString().ToLower() + "')";
+										query += " or (qualification eq '" + category.SelectedFilters[i].PropertyName.ToLower() + "')";
 									}
 								}
 								else
@@ -258,23 +258,22 @@ namespace ZENRERO.DataStore.Implementation.Stores
 							int FirstCheckinOtherDuration = 0;
 							int SecondCheckinOtherDuration = 0;
 
-							StoreManagerGen storeManagerGen = new StoreManagerGen();
 							// The account list is read again each time a "Check In" category is
 							// processed. Only the first account's durations are used.
-							var ListAccounts = await storeManagerGen.AccountStore.GetItemsAsync();
-							if (ListAccounts != null && ListAccounts.Any())
+							var accounts = await new StoreManagerGen().AccountStore.GetItemsAsync();
+							if (accounts != null && accounts.Any())
 							{
-								FirstCheckinLeadDuration = ListAccounts.First().FirstCheckinLeadDuration;
-								SecondCheckinLeadDuration = ListAccounts.First().SecondCheckinLeadDuration;
+								FirstCheckinLeadDuration = accounts.First().FirstCheckinLeadDuration;
+								SecondCheckinLeadDuration = accounts.First().SecondCheckinLeadDuration;
 
-								FirstCheckinProspectDuration = ListAccounts.First().FirstCheckinProspectDuration;
-								SecondCheckinProspectDuration = ListAccounts.First().SecondCheckinProspectDuration;
+								FirstCheckinProspectDuration = accounts.First().FirstCheckinProspectDuration;
+								SecondCheckinProspectDuration = accounts.First().SecondCheckinProspectDuration;
 
-								FirstCheckinClientDuration = ListAccounts.First().FirstCheckinClientDuration;
-								SecondCheckinClientDuration = ListAccounts.First().SecondCheckinClientDuration;
+								FirstCheckinClientDuration = accounts.First().FirstCheckinClientDuration;
+								SecondCheckinClientDuration = accounts.First().SecondCheckinClientDuration;
 
-								FirstCheckinOtherDuration = ListAccounts.First().FirstCheckinOtherDuration;
-								SecondCheckinOtherDuration = ListAccounts.First().SecondCheckinOtherDuration;
+								FirstCheckinOtherDuration = accounts.First().FirstCheckinOtherDuration;
+								SecondCheckinOtherDuration = accounts.First().SecondCheckinOtherDuration;
 							}
 
 							if (category != Filters.First())
@@ -289,7 +288,7 @@ namespace ZENRERO.DataStore.Implementation.Stores
 							{
 								if (i == 0)
 								{
-									switch (category.SelectedFilters[i].PropertyName.ToString())
+									switch (category.SelectedFilters[i].PropertyName)
 									{
 										// Noir means check-in is allowed but there has never been
 										// one.
@@ -343,7 +342,7 @@ namespace ZENRERO.DataStore.Implementation.Stores
 								}
 								else
 								{
-									switch (category.SelectedFilters[i].PropertyName.ToString())
+									switch (category.SelectedFilters[i].PropertyName)
 									{
 										case "Noir":
 											query += " or (allowCheckin eq 1 and lastCheckinAt eq null)";
@@ -413,11 +412,11 @@ namespace ZENRERO.DataStore.Implementation.Stores
 								{
 									// Tags are matched by substring on the tag Id, so one Id that
 									// is contained in a longer Id also matches that longer Id.
-									query += "(substringof('" + category.SelectedFilters[i].Id.ToString() + "', tags) eq true)";
+									query += "(substringof('" + category.SelectedFilters[i].Id + "', tags) eq true)";
 								}
 								else
 								{
-									query += " or (substringof('" + category.SelectedFilters[i].Id.ToString() + "', tags) eq true)";
+									query += " or (substringof('" + category.SelectedFilters[i].Id + "', tags) eq true)";
 								}
 							}
 							query += ")";
@@ -527,9 +526,8 @@ namespace ZENRERO.DataStore.Implementation.Stores
 
 				// The raw OData query runs against the table and its JSON result is mapped to
 				// JObjectManualQuery. Exceptions here are not caught.
-				var dataToRefresh = await Table.ReadAsync(query);
-				var items = dataToRefresh.ToObject<JObjectManualQuery>();
-				return items;
+				var result = await Table.ReadAsync(query);
+				return result.ToObject<JObjectManualQuery>();
 			}
 
 			// A null Filters list returns null, not an unfiltered query.
@@ -566,13 +564,13 @@ namespace ZENRERO.DataStore.Implementation.Stores
 
 								if (i == 0)
 								{
-									query += "((substringof('" + category.SelectedFilters[i].PropertyName.ToString() + "', lastname) eq true)";
-									query += "or (substringof('" + category.SelectedFilters[i].PropertyName.ToString() + "', firstname) eq true))";
+									query += "((substringof('" + category.SelectedFilters[i].PropertyName + "', lastname) eq true)";
+									query += "or (substringof('" + category.SelectedFilters[i].PropertyName + "', firstname) eq true))";
 								}
 								else
 								{
-									query += " and ((substringof('" + category.SelectedFilters[i].PropertyName.ToString() + "', lastname) eq true)";
-									query += " or (substringof('" + category.SelectedFilters[i].PropertyName.ToString() + "', firstname) eq true))";
+									query += " and ((substringof('" + category.SelectedFilters[i].PropertyName + "', lastname) eq true)";
+									query += " or (substringof('" + category.SelectedFilters[i].PropertyName + "', firstname) eq true))";
 								}
 							}
 							query += ")";
@@ -588,15 +586,15 @@ namespace ZENRERO.DataStore.Implementation.Stores
 							}
 							for (int i = 0; i < category.SelectedFilters.Count(); i++)
 							{
-								if (category.SelectedFilters[i].PropertyName.ToString() != "Tous")
+								if (category.SelectedFilters[i].PropertyName != "Tous")
 								{
 									if (i == 0)
 									{
-										query += "(qualification eq '" + category.SelectedFilters[i].PropertyName.ToString().ToLower() + "')";
+										query += "(qualification eq '" + category.SelectedFilters[i].PropertyName.ToLower() + "')";
 									}
 									else
 									{
-										query += " or (qualification eq '" + category.SelectedFilters[i].PropertyName.ToString().ToLower() + "')";
+										query += " or (qualification eq '" + category.SelectedFilters[i].PropertyName.ToLower() + "')";
 									}
 								}
 								else
@@ -619,21 +617,20 @@ namespace ZENRERO.DataStore.Implementation.Stores
 							int FirstCheckinOtherDuration = 0;
 							int SecondCheckinOtherDuration = 0;
 
-							StoreManagerGen storeManagerGen = new StoreManagerGen();
-							var ListAccounts = await storeManagerGen.AccountStore.GetItemsAsync();
-							if (ListAccounts != null && ListAccounts.Any())
+							var accounts = await new StoreManagerGen().AccountStore.GetItemsAsync();
+							if (accounts != null && accounts.Any())
 							{
-								FirstCheckinLeadDuration = ListAccounts.First().FirstCheckinLeadDuration;
-								SecondCheckinLeadDuration = ListAccounts.First().SecondCheckinLeadDuration;
+								FirstCheckinLeadDuration = accounts.First().FirstCheckinLeadDuration;
+								SecondCheckinLeadDuration = accounts.First().SecondCheckinLeadDuration;
 
-								FirstCheckinProspectDuration = ListAccounts.First().FirstCheckinProspectDuration;
-								SecondCheckinProspectDuration = ListAccounts.First().SecondCheckinProspectDuration;
+								FirstCheckinProspectDuration = accounts.First().FirstCheckinProspectDuration;
+								SecondCheckinProspectDuration = accounts.First().SecondCheckinProspectDuration;
 
-								FirstCheckinClientDuration = ListAccounts.First().FirstCheckinClientDuration;
-								SecondCheckinClientDuration = ListAccounts.First().SecondCheckinClientDuration;
+								FirstCheckinClientDuration = accounts.First().FirstCheckinClientDuration;
+								SecondCheckinClientDuration = accounts.First().SecondCheckinClientDuration;
 
-								FirstCheckinOtherDuration = ListAccounts.First().FirstCheckinOtherDuration;
-								SecondCheckinOtherDuration = ListAccounts.First().SecondCheckinOtherDuration;
+								FirstCheckinOtherDuration = accounts.First().FirstCheckinOtherDuration;
+								SecondCheckinOtherDuration = accounts.First().SecondCheckinOtherDuration;
 							}
 
 							if (category != Filters.First())
@@ -648,7 +645,7 @@ namespace ZENRERO.DataStore.Implementation.Stores
 							{
 								if (i == 0)
 								{
-									switch (category.SelectedFilters[i].PropertyName.ToString())
+									switch (category.SelectedFilters[i].PropertyName)
 									{
 										case "Noir":
 											query += " (allowCheckin eq 1 and lastCheckinAt eq null)";
@@ -680,7 +677,7 @@ namespace ZENRERO.DataStore.Implementation.Stores
 								}
 								else
 								{
-									switch (category.SelectedFilters[i].PropertyName.ToString())
+									switch (category.SelectedFilters[i].PropertyName)
 									{
 										case "Noir":
 											query += " or (allowCheckin eq 1 and lastCheckinAt eq null)";
@@ -746,11 +743,11 @@ namespace ZENRERO.DataStore.Implementation.Stores
 							{
 								if (i == 0)
 								{
-									query += "(substringof('" + category.SelectedFilters[i].Id.ToString() + "', tags) eq true)";
+									query += "(substringof('" + category.SelectedFilters[i].Id + "', tags) eq true)";
 								}
 								else
 								{
-									query += " or (substringof('" + category.SelectedFilters[i].Id.ToString() + "', tags) eq true)";
+									query += " or (substringof('" + category.SelectedFilters[i].Id + "', tags) eq true)";
 								}
 							}
 							query += ")";
@@ -844,9 +841,8 @@ namespace ZENRERO.DataStore.Implementation.Stores
 				// while the set of matching rows stays the same between calls.
 				query += ")&$orderby=lastname&$skip=" + currentitemCount + "&$top=50&$inlinecount=allpages";
 
-				var dataToRefresh = await Table.ReadAsync(query);
-				var items = dataToRefresh.ToObject<JObjectManualQuery>();
-				return items;
+				var result = await Table.ReadAsync(query);
+				return result.ToObject<JObjectManualQuery>();
 			}
 
 			return null;

@@ -86,8 +86,8 @@ namespace ZENRERO.DataStore.Implementation.Stores
 		async Task<JObjectUserManualQuery> ReadWithFiltersAsync(string query)
 		{
 			await InitializeStore().ConfigureAwait(false);
-			var dataToRefresh = await Table.ReadAsync(query).ConfigureAwait(false);
-			return dataToRefresh.ToObject<JObjectUserManualQuery>();
+			var result = await Table.ReadAsync(query).ConfigureAwait(false);
+			return result.ToObject<JObjectUserManualQuery>();
 		}
 
 		/// <summary>
