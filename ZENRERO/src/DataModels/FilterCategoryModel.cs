@@ -95,7 +95,7 @@ namespace ZENRERO.DataModels
         /// <summary>
         /// Adds one choice per label.
         /// </summary>
-        public void AddFilterCategory(string[] items)
+        public void AddFilterItems(string[] items)
         {
             foreach (var item in items)
                 CategoryItemSource.Add(new FilterItemModel { PropertyName = item });
@@ -104,7 +104,7 @@ namespace ZENRERO.DataModels
         /// <summary>
         /// Adds one choice per (label, id) pair.
         /// </summary>
-        public void AddFilterCategory(List<Tuple<string, string>> items)
+        public void AddFilterItems(List<Tuple<string, string>> items)
         {
             foreach (var item in items)
                 CategoryItemSource.Add(new FilterItemModel { PropertyName = item.Item1, Id = item.Item2 });

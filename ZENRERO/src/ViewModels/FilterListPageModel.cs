@@ -61,12 +61,12 @@ namespace ZENRERO.ViewModels
                     {
                         Filters = new ObservableCollection<FilterCategoryModel>((List<FilterCategoryModel>)initData);
                         FiltersVisible = new ObservableCollection<FilterCategoryModel>(Filters.Where(x => x.IsVisible));
-                        // TabLastIndex and TabLastIndexLess1 mark the last and second-to-last
+                        // lastVisibleIndex and secondLastVisibleIndex mark the last and second-to-last
                         // visible categories. For example, 8 visible categories give 7 and 6.
                         // ReverseInit uses them as the positions of "Suivi par" and "Equipe de
                         // vente".
-                        TabLastIndex = FiltersVisible.Count() - 1;
-                        TabLastIndexLess1 = TabLastIndex - 1;
+                        lastVisibleIndex = FiltersVisible.Count() - 1;
+                        secondLastVisibleIndex = lastVisibleIndex - 1;
                     }
                     else if (((List<FilterCategoryModel>)initData).Count == 1)
                     {
@@ -75,8 +75,8 @@ namespace ZENRERO.ViewModels
                         Filters = new ObservableCollection<FilterCategoryModel>(list);
                         Filters.Add(((List<FilterCategoryModel>)initData).First());
                         FiltersVisible = new ObservableCollection<FilterCategoryModel>(Filters.Where(x => x.IsVisible));
-                        TabLastIndex = FiltersVisible.Count() - 1;
-                        TabLastIndexLess1 = TabLastIndex - 1;
+                        lastVisibleIndex = FiltersVisible.Count() - 1;
+                        secondLastVisibleIndex = lastVisibleIndex - 1;
                     }
                 }
                 else
@@ -87,8 +87,8 @@ namespace ZENRERO.ViewModels
                     {
                         Filters = new ObservableCollection<FilterCategoryModel>(list);
                         FiltersVisible = new ObservableCollection<FilterCategoryModel>(Filters.Where(x => x.IsVisible));
-                        TabLastIndex = FiltersVisible.Count() - 1;
-                        TabLastIndexLess1 = TabLastIndex - 1;
+                        lastVisibleIndex = FiltersVisible.Count() - 1;
+                        secondLastVisibleIndex = lastVisibleIndex - 1;
                     }
                 }
                 IsLoading = false;
@@ -103,7 +103,7 @@ namespace ZENRERO.ViewModels
         /// </summary>
         async Task<List<FilterCategoryModel>> LoadFilter()
         {
-            List<FilterCategoryModel> FiltersList = new List<FilterCategoryModel>();
+            List<FilterCategoryModel> filterList = new List<FilterCategoryModel>();
 
             FilterCategoryModel ftStatut = new FilterCategoryModel()
             {
@@ -112,7 +112,7 @@ namespace ZENRERO.ViewModels
             };
 
             // "Statut" is single-choice, while "Check In" and "Poids" allow several values.
-            ftStatut.AddFilterCategory(new[] { "Tous", "Lead", "Prospect", "Client", "Autres" });
+            ftStatut.AddFilterItems(new[] { "Tous", "Lead", "Prospect", "Client", "Autres" });
 
 
             FilterCategoryModel ftCheckIn = new FilterCategoryModel()
@@ -121,7 +121,7 @@ namespace ZENRERO.ViewModels
                 IsMultipleSelector = true
             };
 
-            ftCheckIn.AddFilterCategory(new[] { "Tous", "Rouge", "Orange", "Vert", "Noir" });
+            ftCheckIn.AddFilterItems(new[] { "Tous", "Rouge", "Orange", "Vert", "Noir" });
 
             FilterCategoryModel ftWeight = new FilterCategoryModel()
             {
@@ -129,12 +129,12 @@ namespace ZENRERO.ViewModels
                 IsMultipleSelector = true
             };
 
-            ftWeight.AddFilterCategory(new[] { "0", "1", "2", "3", "4", "5" });
+            ftWeight.AddFilterItems(new[] { "0", "1", "2", "3", "4", "5" });
 
             FilterCategoryModel ftTag = null;
-            var TagList = await StoreManager.TagStore.GetItemsAsync(false, false);
+            var tags = await StoreManager.TagStore.GetItemsAsync(false, false);
 
-            if (TagList != null && TagList.Any())
+            if (tags != null && tags.Any())
             {
                 ftTag = new FilterCategoryModel()
                 {
@@ -144,28 +144,28 @@ namespace ZENRERO.ViewModels
 
                 List<Tuple<string, string>> listTag = new List<Tuple<string, string>>();
 
-                foreach (var item in TagList)
+                foreach (var item in tags)
                 {
                     listTag.Add(new Tuple<string, string>(item.Name, item.Id));
                 }
-                ftTag.AddFilterCategory(listTag);
+                ftTag.AddFilterItems(listTag);
             }
 
             // This category has FilterType.SearchCode, so selecting it opens the postal search
             // page instead of the detail list.
-            FilterCategoryModel ftCollSource = new FilterCategoryModel()
+            FilterCategoryModel ftPostalCode = new FilterCategoryModel()
             {
                 CategoryName = "Code Postal",
                 FilterType = FilterType.SearchCode,
                 IsMultipleSelector = true
             };
 
-            FilterCategoryModel ftPostalCode = null;
+            FilterCategoryModel ftCollectSource = null;
             var collectSourceList = await StoreManager.CollectSourceStore.GetItemsAsync(false, false);
 
             if (collectSourceList != null && collectSourceList.Any())
             {
-                ftPostalCode = new FilterCategoryModel()
+                ftCollectSource = new FilterCategoryModel()
                 {
                     CategoryName = "Source de Collecte",
                     IsMultipleSelector = true
@@ -177,7 +177,7 @@ namespace ZENRERO.ViewModels
                 {
                     collectSourceTuple.Add(new Tuple<string, string>(item.Name, item.Id));
                 }
-                ftPostalCode.AddFilterCategory(collectSourceTuple);
+                ftCollectSource.AddFilterItems(collectSourceTuple);
             }
 
             IEnumerable<string> salesTeamIds = await StoreManager.UserSalesTeamStore.GetSalesTeamIdsByUserIdAsync(Helpers.Settings.UserId);
@@ -203,13 +203,13 @@ namespace ZENRERO.ViewModels
                     IsMultipleSelector = false
                 };
                 
-                List<Tuple<string, string>> subordinateCoworkerTuple = new List<Tuple<string, string>>();
+                List<Tuple<string, string>> salesTeamTuple = new List<Tuple<string, string>>();
 
                 foreach (var item in salesteams)
                 {
-                    subordinateCoworkerTuple.Add(new Tuple<string, string>(item.Name, item.Id));
+                    salesTeamTuple.Add(new Tuple<string, string>(item.Name, item.Id));
                 }
-                ftSaleTeam.AddFilterCategory(subordinateCoworkerTuple);
+                ftSaleTeam.AddFilterItems(salesTeamTuple);
             }
 
             FilterCategoryModel ftCoworker = null;
@@ -240,13 +240,13 @@ namespace ZENRERO.ViewModels
                         IsMultipleSelector = false
                     };
 
-                    List<Tuple<string, string>> subordinateCoworkerTuple = new List<Tuple<string, string>>();
+                    List<Tuple<string, string>> coworkerTuple = new List<Tuple<string, string>>();
 
                     foreach (var item in distinctUsers)
                     {
-                        subordinateCoworkerTuple.Add(new Tuple<string, string>(item.Name, item.Id));
+                        coworkerTuple.Add(new Tuple<string, string>(item.Name, item.Id));
                     }
-                    ftCoworker.AddFilterCategory(subordinateCoworkerTuple);
+                    ftCoworker.AddFilterItems(coworkerTuple);
                 }
             }
 
@@ -255,30 +255,30 @@ namespace ZENRERO.ViewModels
 
             // The order of categories is fixed. When both are present, "Suivi par" is last and
             // "Equipe de vente" comes right before it. ReverseInit relies on this through
-            // TabLastIndex and TabLastIndexLess1.
-            FiltersList.Add(ftStatut);
-            FiltersList.Add(ftCheckIn);
-            FiltersList.Add(ftWeight);
+            // lastVisibleIndex and secondLastVisibleIndex.
+            filterList.Add(ftStatut);
+            filterList.Add(ftCheckIn);
+            filterList.Add(ftWeight);
             if(ftTag != null)
             {
-                FiltersList.Add(ftTag);
+                filterList.Add(ftTag);
             }            
-            FiltersList.Add(ftCollSource);
-            if (ftPostalCode != null)
+            filterList.Add(ftPostalCode);
+            if (ftCollectSource != null)
             {
-                FiltersList.Add(ftPostalCode);
+                filterList.Add(ftCollectSource);
             }            
             
             if (ftSaleTeam != null)
             {
-                FiltersList.Add(ftSaleTeam);
+                filterList.Add(ftSaleTeam);
             }
             if (ftCoworker != null)
             {
-                FiltersList.Add(ftCoworker);
+                filterList.Add(ftCoworker);
             }
             
-            return FiltersList;
+            return filterList;
         }
 
         public override async void ReverseInit(object returnedData)
@@ -321,39 +321,39 @@ namespace ZENRERO.ViewModels
                                 // The items are cleared before re-adding, so the list reflects
                                 // only the current team choice and does not accumulate earlier
                                 // results.
-                                Filters[TabLastIndex].CategoryItemSource.Clear();
+                                Filters[lastVisibleIndex].CategoryItemSource.Clear();
                                 List<Tuple<string, string>> coworkerTuple = new List<Tuple<string, string>>();
 
                                 foreach (var item in distinctUsers)
                                 {
                                     coworkerTuple.Add(new Tuple<string, string>(item.Name, item.Id));
                                 }
-                                Filters[TabLastIndex].AddFilterCategory(coworkerTuple);
+                                Filters[lastVisibleIndex].AddFilterItems(coworkerTuple);
                             }
                         }
                         else
                         {
                             // If teams are selected, the coworker list holds only the users of
                             // those teams.
-                            Filters[TabLastIndex].CategoryItemSource.Clear();
-                            List<Tuple<string, string>> collectSoucreIdAndName = new List<Tuple<string, string>>();
+                            Filters[lastVisibleIndex].CategoryItemSource.Clear();
+                            List<Tuple<string, string>> coworkerTuple = new List<Tuple<string, string>>();
 
-                            foreach (var id in filter.SelectedFilters)
+                            foreach (var team in filter.SelectedFilters)
                             {
-                                var users = await StoreManager.UserStore.GetUsersBySalesTeamId(id.Id);
+                                var users = await StoreManager.UserStore.GetUsersBySalesTeamId(team.Id);
                                 if (users != null && users.Any())
                                 {
                                     foreach (var item in users)
                                     {
-                                        collectSoucreIdAndName.Add(new Tuple<string, string>(item.Name, item.Id));
+                                        coworkerTuple.Add(new Tuple<string, string>(item.Name, item.Id));
                                     }
                                 }
                             }
                             // Deduplicates on Item2, the user id, so a user in two selected teams
                             // appears once, at the first occurrence.
-                            var distinctCP = collectSoucreIdAndName.GroupBy(x => x.Item2).Select(g => g.First()).ToList();
+                            var distinctCoworkers = coworkerTuple.GroupBy(x => x.Item2).Select(g => g.First()).ToList();
 
-                            Filters[TabLastIndex].AddFilterCategory(distinctCP);
+                            Filters[lastVisibleIndex].AddFilterItems(distinctCoworkers);
                         }
 
                     }
@@ -363,10 +363,10 @@ namespace ZENRERO.ViewModels
                         // The team list is narrowed only while no team category is selected. This
                         // keeps an explicit team choice from being overwritten by the coworker
                         // choice. Without a team category (one team only) there is nothing to narrow.
-                        if(Filters[TabLastIndexLess1].CategoryName == "Equipe de vente" && !Filters[TabLastIndexLess1].IsSelected)
+                        if(Filters[secondLastVisibleIndex].CategoryName == "Equipe de vente" && !Filters[secondLastVisibleIndex].IsSelected)
                         {
-                            Filters[TabLastIndexLess1].CategoryItemSource.Clear();
-                            List<Tuple<string, string>> collectSoucreIdAndName = new List<Tuple<string, string>>();
+                            Filters[secondLastVisibleIndex].CategoryItemSource.Clear();
+                            List<Tuple<string, string>> salesTeamTuple = new List<Tuple<string, string>>();
                             // With no coworker selected, the team list goes back to all of the
                             // current user's own teams.
                             var coworkerIds = filter.SelectedFilters.Any() ? filter.SelectedFilters.Select(x => x.Id) : new[] { Helpers.Settings.UserId };
@@ -386,15 +386,15 @@ namespace ZENRERO.ViewModels
                                 {
                                     foreach (var item in salesTeamFilter)
                                     {
-                                        collectSoucreIdAndName.Add(new Tuple<string, string>(item.SalesTeamName, item.SalesTeamId));
+                                        salesTeamTuple.Add(new Tuple<string, string>(item.SalesTeamName, item.SalesTeamId));
                                     }
                                 }
                             }
                             // Deduplicates on the team id, so a team shared with several selected
                             // coworkers is listed once.
-                            var distinctCP = collectSoucreIdAndName.GroupBy(x => x.Item2).Select(g => g.First()).ToList();
+                            var distinctSalesTeams = salesTeamTuple.GroupBy(x => x.Item2).Select(g => g.First()).ToList();
 
-                            Filters[TabLastIndexLess1].AddFilterCategory(distinctCP);
+                            Filters[secondLastVisibleIndex].AddFilterItems(distinctSalesTeams);
                         }
                     }
                 }
@@ -481,15 +481,15 @@ namespace ZENRERO.ViewModels
                                 salesteams.Add(await StoreManager.SalesTeamStore.GetItemAsync(id));
                             }
 
-                            List<Tuple<string, string>> subordinateSaleTeamTuple = new List<Tuple<string, string>>();
+                            List<Tuple<string, string>> salesTeamTuple = new List<Tuple<string, string>>();
 
                             foreach (var item in salesteams)
                             {
-                                subordinateSaleTeamTuple.Add(new Tuple<string, string>(item.Name, item.Id));
+                                salesTeamTuple.Add(new Tuple<string, string>(item.Name, item.Id));
                             }
                             var indexToClean = Filters.ToList().FindIndex(x => x.CategoryName == "Equipe de vente");
                             Filters[indexToClean].CategoryItemSource.Clear();
-                            Filters[indexToClean].AddFilterCategory(subordinateSaleTeamTuple);
+                            Filters[indexToClean].AddFilterItems(salesTeamTuple);
                         }
                         // The coworker list is rebuilt from every distinct user across all of the
                         // current user's teams, undoing any narrowing by team.
@@ -508,17 +508,17 @@ namespace ZENRERO.ViewModels
 
                             var distinctUsers = users.GroupBy(x => x.Id).Select(g => g.First()).ToList();
 
-                            List<Tuple<string, string>> subordinateCoworkerTuple = new List<Tuple<string, string>>();
+                            List<Tuple<string, string>> coworkerTuple = new List<Tuple<string, string>>();
 
                             foreach (var item in distinctUsers)
                             {
-                                subordinateCoworkerTuple.Add(new Tuple<string, string>(item.Name, item.Id));
+                                coworkerTuple.Add(new Tuple<string, string>(item.Name, item.Id));
                             }
 
 
                             var indexToCleanCoWork = Filters.ToList().FindIndex(x => x.CategoryName == "Suivi par");
                             Filters[indexToCleanCoWork].CategoryItemSource.Clear();
-                            Filters[indexToCleanCoWork].AddFilterCategory(subordinateCoworkerTuple);
+                            Filters[indexToCleanCoWork].AddFilterItems(coworkerTuple);
                         }
                     }
                 }
@@ -530,8 +530,8 @@ namespace ZENRERO.ViewModels
         private ObservableCollection<FilterCategoryModel> filters;
         private ObservableCollection<FilterCategoryModel> filtersVisible;
 
-        int TabLastIndex;
-        int TabLastIndexLess1;
+        int lastVisibleIndex;
+        int secondLastVisibleIndex;
         #endregion
     }
 }
