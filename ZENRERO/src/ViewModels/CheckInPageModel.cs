@@ -66,8 +66,7 @@ namespace ZENRERO.ViewModels
             if (types != null && types.Any())
             {
                 // Types sharing a Name are listed only once.
-                var items = types.DistinctBy(x => x.Name);
-                foreach (var item in items)
+                foreach (var item in types.DistinctBy(x => x.Name))
                     Items.Add(item);
             }
         }

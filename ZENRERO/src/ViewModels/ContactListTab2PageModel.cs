@@ -16,7 +16,7 @@ namespace ZENRERO.ViewModels
     {
         #region Variables
 
-        private bool _isFilterIconIsVisibled;
+        private bool _isFilterIconVisible;
         private IEnumerable<Contact> _contacts;
         private List<Contact> contactsList;
         private ObservableCollection<Contact> _contactList;
@@ -27,7 +27,7 @@ namespace ZENRERO.ViewModels
         private string _searchText;
         private string _companySearchText;
 
-        private bool Loadingmore = false;
+        private bool loadingMore = false;
 
         private List<FilterCategoryModel> _filters;
         private bool _isFilterActive;
@@ -42,15 +42,15 @@ namespace ZENRERO.ViewModels
         /// </summary>
         public static int TabIndex { get; set; }
 
-        public bool IsFilterIconIsVisibled
+        public bool IsFilterIconVisible
         {
-            get { return _isFilterIconIsVisibled; }
+            get { return _isFilterIconVisible; }
             set
             {
-                if (_isFilterIconIsVisibled != value)
+                if (_isFilterIconVisible != value)
                 {
-                    _isFilterIconIsVisibled = value;
-                    RaisePropertyChanged("IsFilterIconIsVisibled");
+                    _isFilterIconVisible = value;
+                    RaisePropertyChanged("IsFilterIconVisible");
                 }
             }
         }
@@ -125,8 +125,8 @@ namespace ZENRERO.ViewModels
                 _isFilterActive = value;
                 if (Filters != null && Filters.Any())
                 {
-                    var temp = Filters.Where(x => x.IsSelected == true && x.CategoryName != "SearchName");
-                    if (temp != null && temp.Any())
+                    var selected = Filters.Where(x => x.IsSelected == true && x.CategoryName != "SearchName");
+                    if (selected != null && selected.Any())
                     {
                         IsFilterActiveDisplay = true;
                     }
@@ -462,11 +462,10 @@ namespace ZENRERO.ViewModels
         }
 
         /// <summary>
-        /// Reloads both lists from the first page. The parameter Filters shadows the Filters
-        /// property, so inside this method the name means the argument. A non-empty CompanySearch
-        /// is kept in _companySearchText so later pages stay within it; none clears it.
+        /// Reloads both lists from the first page. A non-empty companySearch is kept in
+        /// _companySearchText so later pages stay within it; none clears it.
         /// </summary>
-        public async Task LoadData(List<FilterCategoryModel> Filters = null, string CompanySearch = null)
+        public async Task LoadData(List<FilterCategoryModel> filters = null, string companySearch = null)
         {
             IsLoading = true;
 
@@ -485,7 +484,7 @@ namespace ZENRERO.ViewModels
             }
             else
             {
-                var result = await StoreManager.ContactStore.GetItemsWithFiltersAsync(Filters);
+                var result = await StoreManager.ContactStore.GetItemsWithFiltersAsync(filters);
                 if (result != null)
                 {
                     _contacts = result.results;
@@ -522,7 +521,7 @@ namespace ZENRERO.ViewModels
             _companies = null;
             Companies = null;
 
-            if (string.IsNullOrEmpty(CompanySearch))
+            if (string.IsNullOrEmpty(companySearch))
             {
                 _companySearchText = null;
                 _companies = await StoreManager.CompanyStore.GetItemsAsync();
@@ -532,8 +531,8 @@ namespace ZENRERO.ViewModels
             }
             else
             {
-                _companySearchText = CompanySearch;
-                _companies = await StoreManager.CompanyStore.SearchCompany(CompanySearch);
+                _companySearchText = companySearch;
+                _companies = await StoreManager.CompanyStore.SearchCompany(companySearch);
                 contactsCount = ((IQueryResultEnumerable<Company>)_companies).TotalCount;
             }
 
@@ -565,10 +564,10 @@ namespace ZENRERO.ViewModels
                 return new Command(
                     async () =>
                     {
-                        // Loadingmore blocks a second page request while one is in flight. Nothing
+                        // loadingMore blocks a second page request while one is in flight. Nothing
                         // is fetched once the last page is known to be loaded.
-                        if (!IsLoadMore || Loadingmore) return;
-                        Loadingmore = true;
+                        if (!IsLoadMore || loadingMore) return;
+                        loadingMore = true;
 
                         if (TabIndex == 0)
                         {
@@ -629,19 +628,19 @@ namespace ZENRERO.ViewModels
 
                         if (TabIndex == 1)
                         {
-                            long contactCount;
+                            long companyCount;
 
                             // Paging follows the last company search stored by LoadData, so later
                             // pages stay within that search.
                             if (String.IsNullOrWhiteSpace(_companySearchText))
                             {
                                 _companies = await StoreManager.CompanyStore.GetNextItemsAsync(Companies.Count);
-                                contactCount = ((IQueryResultEnumerable<Company>)_companies).TotalCount;
+                                companyCount = ((IQueryResultEnumerable<Company>)_companies).TotalCount;
                             }
                             else
                             {
                                 _companies = await StoreManager.CompanyStore.SearchCompanyNext(Companies.Count, _companySearchText);
-                                contactCount = ((IQueryResultEnumerable<Company>)_companies).TotalCount;
+                                companyCount = ((IQueryResultEnumerable<Company>)_companies).TotalCount;
                             }
 
                             if (_companies != null || !_companies.Any())
@@ -652,7 +651,7 @@ namespace ZENRERO.ViewModels
 
                                 Companies = new ObservableCollection<Company>(companiesList);
 
-                                if (Convert.ToInt32(contactCount) - Companies.Count() > 0)
+                                if (Convert.ToInt32(companyCount) - Companies.Count() > 0)
                                 {
                                     IsLoadMore = true;
                                 }
@@ -669,7 +668,7 @@ namespace ZENRERO.ViewModels
                             }
                         }
 
-                        Loadingmore = false;
+                        loadingMore = false;
                     });
             }
 

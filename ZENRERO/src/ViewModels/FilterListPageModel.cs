@@ -53,13 +53,13 @@ namespace ZENRERO.ViewModels
                 base.Init(initData);
 
                 // An empty list (a name search that was cleared) builds the default categories.
-                if (initData is List<FilterCategoryModel> && ((List<FilterCategoryModel>)initData).Any())
+                if (initData is List<FilterCategoryModel> passed && passed.Any())
                 {
                     // With more than one category passed in, the caller's list is reused as is and
                     // keeps its current selections.
-                    if (((List<FilterCategoryModel>)initData).Count > 1)
+                    if (passed.Count > 1)
                     {
-                        Filters = new ObservableCollection<FilterCategoryModel>((List<FilterCategoryModel>)initData);
+                        Filters = new ObservableCollection<FilterCategoryModel>(passed);
                         FiltersVisible = new ObservableCollection<FilterCategoryModel>(Filters.Where(x => x.IsVisible));
                         // lastVisibleIndex and secondLastVisibleIndex mark the last and second-to-last
                         // visible categories. For example, 8 visible categories give 7 and 6.
@@ -68,12 +68,12 @@ namespace ZENRERO.ViewModels
                         lastVisibleIndex = FiltersVisible.Count() - 1;
                         secondLastVisibleIndex = lastVisibleIndex - 1;
                     }
-                    else if (((List<FilterCategoryModel>)initData).Count == 1)
+                    else if (passed.Count == 1)
                     {
                         var list = await LoadFilter();
 
                         Filters = new ObservableCollection<FilterCategoryModel>(list);
-                        Filters.Add(((List<FilterCategoryModel>)initData).First());
+                        Filters.Add(passed.First());
                         FiltersVisible = new ObservableCollection<FilterCategoryModel>(Filters.Where(x => x.IsVisible));
                         lastVisibleIndex = FiltersVisible.Count() - 1;
                         secondLastVisibleIndex = lastVisibleIndex - 1;

@@ -120,7 +120,7 @@ namespace ZENRERO.ViewModels
             _placeService = new PlaceService();
         }
 
-        string InitialialSearchText = string.Empty;
+        string pickedPlaceName = string.Empty;
 
         public bool IsAddressComplementVisible
         {
@@ -136,10 +136,10 @@ namespace ZENRERO.ViewModels
         }
 
         bool _IsAddressComplementVisible;
-        bool IsNewCreation;
+        bool isNewCreation;
         object _CompanyObject;
         Company CompanyAzure;
-        Company Existedcompany;
+        Company existingCompany;
 
         public object CompanyObject
         {
@@ -192,11 +192,11 @@ namespace ZENRERO.ViewModels
                         // empty.
                         if (!string.IsNullOrWhiteSpace(CompanyLabel))
                         {
-                            // Existedcompany is set only in Init; a stored company picked from the
+                            // existingCompany is set only in Init; a stored company picked from the
                             // search in create mode (CompanyAzure) is updated as well, not copied.
-                            if (Existedcompany != null || CompanyAzure != null)
+                            if (existingCompany != null || CompanyAzure != null)
                             {
-                                await UpdateCompany(Existedcompany ?? CompanyAzure);
+                                await UpdateCompany(existingCompany ?? CompanyAzure);
                             }
                             else
                             {
@@ -219,7 +219,7 @@ namespace ZENRERO.ViewModels
         /// </summary>
         public Command CompanyCommand => new Command(async (obj) => {
 
-            if (IsNewCreation)
+            if (isNewCreation)
             {
                 await AddCompanie(obj as string);
             }
@@ -258,13 +258,13 @@ namespace ZENRERO.ViewModels
             CompanyDetails[9].Text = null;
         }
 
-        private async System.Threading.Tasks.Task AddCompanie(string obj)
+        private async Task AddCompanie(string obj)
         {
             string action;
             var result = await StoreManager.CompanyStore.SearchCompany(obj);
             if (result != null && result.Any())
             {
-                var actions = result.Select(res => { return res.Name; }).ToList();
+                var actions = result.Select(res => res.Name).ToList();
                 actions.Add($"Ajouter la société {obj}");
                 actions.Add($"Ajouter la société {obj} depuis openData");
                 action = await CoreMethods.DisplayActionSheet("Société", "Annuler", null, actions.ToArray());
@@ -292,7 +292,7 @@ namespace ZENRERO.ViewModels
                 var resultsOpenData = await StoreManager.CompanyStore.SearchCompanyFromOpenData(obj);
                 if (resultsOpenData != null && resultsOpenData.Any())
                 {
-                    var actionsOpenData = resultsOpenData.Select(res => { return res.Name; }).ToList();
+                    var actionsOpenData = resultsOpenData.Select(res => res.Name).ToList();
                     var actionOpenData = await CoreMethods.DisplayActionSheet("Société", "Annuler", null, actionsOpenData.ToArray());
                     // The action sheet returns the cancel button's text, so "Annuler" is the only
                     // value that means nothing was picked.
@@ -300,10 +300,9 @@ namespace ZENRERO.ViewModels
                     {
                         CompanyLabel = actionOpenData;
                         CompanyDetectedLabel = actionOpenData;
-                        var result2 = resultsOpenData.Where(x => x.Name == actionOpenData);
                         // First() takes the first record with the chosen name; when several
                         // results share a name, the later ones cannot be selected.
-                        var company = result2.First();
+                        var company = resultsOpenData.Where(x => x.Name == actionOpenData).First();
                         SearchText = company.fields.l4_normalisee;
                         Locality = company.fields.libcom;
                         Country = company.fields.l7_normalisee;
@@ -325,8 +324,7 @@ namespace ZENRERO.ViewModels
                 ResetCompany();
                 // Reached only when action is a name from result, so result is non-null here and
                 // First() finds a match.
-                var result3 = result.Where(x => x.Name == action);
-                CompanyAzure = result3.First();
+                CompanyAzure = result.Where(x => x.Name == action).First();
                 CompanyLabel = CompanyAzure.Name;
                 CompanyDetectedLabel = CompanyAzure.Name;
                 SearchText = CompanyAzure.Street1;
@@ -348,9 +346,9 @@ namespace ZENRERO.ViewModels
 
 
         }
-        private async System.Threading.Tasks.Task UpdateCompanie(string obj)
+        private async Task UpdateCompanie(string obj)
         {
-            var action = await CoreMethods.DisplayActionSheet("Société", "Annuler", null, $"Modifier la société manuellement", $"Modifier {CompanyDetectedLabel} depuis openData");
+            var action = await CoreMethods.DisplayActionSheet("Société", "Annuler", null, "Modifier la société manuellement", $"Modifier {CompanyDetectedLabel} depuis openData");
             // Manual editing keeps the fields as they are; the user edits them directly on the
             // page.
             if (action == "Modifier la société manuellement")
@@ -364,14 +362,13 @@ namespace ZENRERO.ViewModels
                 var resultsOpenData = await StoreManager.CompanyStore.SearchCompanyFromOpenData(CompanyLabel);
                 if (resultsOpenData != null && resultsOpenData.Any())
                 {
-                    var actionsOpenData = resultsOpenData.Select(res => { return res.Name; }).ToList();
+                    var actionsOpenData = resultsOpenData.Select(res => res.Name).ToList();
                     var actionOpenData = await CoreMethods.DisplayActionSheet("Société", "Annuler", null, actionsOpenData.ToArray());
                     if (actionOpenData != "Annuler")
                     {
                         CompanyLabel = actionOpenData;
                         CompanyDetectedLabel = actionOpenData;
-                        var result2 = resultsOpenData.Where(x => x.Name == actionOpenData);
-                        var company = result2.First();
+                        var company = resultsOpenData.Where(x => x.Name == actionOpenData).First();
                         SearchText = company.fields.l4_normalisee;
                         Locality = company.fields.libcom;
                         Country = company.fields.l7_normalisee;
@@ -392,12 +389,12 @@ namespace ZENRERO.ViewModels
         public ICommand PickPlaceCommand => new Command<PlaceLocation>((place) => ExecutePickPlaceCommandAsync(place));
 
 
-        private void ExecuteFindPlaceCommandAsync(string searchString)
+        private void ExecuteFindPlaceCommand(string searchString)
         {
             // A search starts only at 3 or more characters, and not when the text equals the name
             // of the place just picked. Without that second check, setting SearchText after a pick
             // would reopen the list.
-            if (searchString?.Length >= 3 && searchString != InitialialSearchText)
+            if (searchString?.Length >= 3 && searchString != pickedPlaceName)
             {
                 IsVisibleListView = true;
                 PerformSearch();
@@ -410,7 +407,7 @@ namespace ZENRERO.ViewModels
             }
         }
 
-        public ICommand FindPlaceCommand => new Command<string>(ExecuteFindPlaceCommandAsync);
+        public ICommand FindPlaceCommand => new Command<string>(ExecuteFindPlaceCommand);
 
         private void PerformSearch()
         {
@@ -434,16 +431,16 @@ namespace ZENRERO.ViewModels
             }
         }
 
-        private async void FirePlacesSearch(Task<Result> getResult, CancellationTokenSource onCancel)
+        private async void FirePlacesSearch(Task<Result> resultTask, CancellationTokenSource cancellation)
         {
             try
             {
                 // The token applies only to starting Task.Run. Once running, the returned service
                 // task is awaited without being cancelled, so a result that comes back after a
                 // newer search has cancelled this one is dropped.
-                var autocompleteResult = await Task.Run(() => getResult, onCancel.Token);
+                var autocompleteResult = await Task.Run(() => resultTask, cancellation.Token);
 
-                if (autocompleteResult != null && !onCancel.IsCancellationRequested)
+                if (autocompleteResult != null && !cancellation.IsCancellationRequested)
                 {
                     // Clearing first makes the duplicate filter below compare only against items
                     // added in this same batch, so it drops repeated place ids inside one result.
@@ -473,7 +470,7 @@ namespace ZENRERO.ViewModels
             var placeDetail = await _placeService.GetResultDetail(place.Id);
             // Stored before setting SearchText so the search triggered by the text change sees the
             // same value and is skipped.
-            InitialialSearchText = placeDetail.Result.Name;
+            pickedPlaceName = placeDetail.Result.Name;
             SearchText = placeDetail.Result.Name;
             _latitude = placeDetail.Result.Geometry.Location.Lat;
             _longitude = placeDetail.Result.Geometry.Location.Lng;
@@ -550,25 +547,25 @@ namespace ZENRERO.ViewModels
         /// </summary>
         private void GetAdditionalData()
         {
-            if (!IsNewCreation)
+            if (!isNewCreation)
             {
-                CompanyLabel = Existedcompany.Name;
-                CompanyDetectedLabel = Existedcompany.Name;
-                SearchText = Existedcompany.Street1;
-                Locality = Existedcompany.City;
-                Country = Existedcompany.Country;
-                PostalCode = Existedcompany.ZipCode;
+                CompanyLabel = existingCompany.Name;
+                CompanyDetectedLabel = existingCompany.Name;
+                SearchText = existingCompany.Street1;
+                Locality = existingCompany.City;
+                Country = existingCompany.Country;
+                PostalCode = existingCompany.ZipCode;
                 IsAddressComplementVisible = true;
-                CompanyDetails[0].Text = Existedcompany.Email;
-                CompanyDetails[1].Text = Existedcompany.Phone;
-                CompanyDetails[2].Text = Existedcompany.Mobile;
-                CompanyDetails[3].Text = Existedcompany.Web;
-                CompanyDetails[4].Text = Existedcompany.Siret;
-                CompanyDetails[5].Text = Existedcompany.StatutJuridique;
-                CompanyDetails[6].Text = Existedcompany.Ape;
-                CompanyDetails[7].Text = Existedcompany.ApeLibelle;
-                CompanyDetails[8].Text = Existedcompany.ApeSousClasse;
-                CompanyDetails[9].Text = Existedcompany.Effectif;
+                CompanyDetails[0].Text = existingCompany.Email;
+                CompanyDetails[1].Text = existingCompany.Phone;
+                CompanyDetails[2].Text = existingCompany.Mobile;
+                CompanyDetails[3].Text = existingCompany.Web;
+                CompanyDetails[4].Text = existingCompany.Siret;
+                CompanyDetails[5].Text = existingCompany.StatutJuridique;
+                CompanyDetails[6].Text = existingCompany.Ape;
+                CompanyDetails[7].Text = existingCompany.ApeLibelle;
+                CompanyDetails[8].Text = existingCompany.ApeSousClasse;
+                CompanyDetails[9].Text = existingCompany.Effectif;
                 
             }
         }
@@ -592,34 +589,33 @@ namespace ZENRERO.ViewModels
         /// popped with the updated company; on failure an error is shown and the page stays open.
         /// Always returns null.
         /// </summary>
-        private async Task<Company> UpdateCompany(Company Company)
+        private async Task<Company> UpdateCompany(Company company)
         {
             ToastService.ShowLoading(AppResources.UpdatingCompany);
-            Company.Name = CompanyLabel;
-            Company.Country = Country;
-            Company.City = Locality;
-            Company.ZipCode = PostalCode;
-            Company.Country = Country;
-            Company.Street1 = SearchText;
-            Company.Email = CompanyDetails[0].Text;
-            Company.Phone = CompanyDetails[1].Text;
-            Company.Mobile = CompanyDetails[2].Text;
-            Company.Web = CompanyDetails[3].Text;
-            Company.Siret = CompanyDetails[4].Text;
-            Company.StatutJuridique = CompanyDetails[5].Text;
-            Company.Ape = CompanyDetails[6].Text;
-            Company.ApeLibelle = CompanyDetails[7].Text;
-            Company.ApeSousClasse = CompanyDetails[8].Text;
-            Company.Effectif = CompanyDetails[9].Text;
+            company.Name = CompanyLabel;
+            company.Country = Country;
+            company.City = Locality;
+            company.ZipCode = PostalCode;
+            company.Street1 = SearchText;
+            company.Email = CompanyDetails[0].Text;
+            company.Phone = CompanyDetails[1].Text;
+            company.Mobile = CompanyDetails[2].Text;
+            company.Web = CompanyDetails[3].Text;
+            company.Siret = CompanyDetails[4].Text;
+            company.StatutJuridique = CompanyDetails[5].Text;
+            company.Ape = CompanyDetails[6].Text;
+            company.ApeLibelle = CompanyDetails[7].Text;
+            company.ApeSousClasse = CompanyDetails[8].Text;
+            company.Effectif = CompanyDetails[9].Text;
 
             // The loading toast is hidden after the store call returns, whatever the result. An
             // exception thrown by the call would leave it shown.
-            var success = await StoreManager.CompanyStore.UpdateAsync(Company);
+            var success = await StoreManager.CompanyStore.UpdateAsync(company);
             ToastService.HideLoading();
             if (success)
             {
                 // Popped as BackCommand does: the contact list opened it without modal animation.
-                await CoreMethods.PopPageModel(Company, !(PreviousPageModel is ContactListTab2PageModel), true);
+                await CoreMethods.PopPageModel(company, !(PreviousPageModel is ContactListTab2PageModel), true);
             }
 
             else
@@ -687,21 +683,21 @@ namespace ZENRERO.ViewModels
         /// <summary>
         /// Init decides the mode. A Company argument means editing that record, and any other
         /// value, including null, means creating a new one. SaveCommand later chooses update or
-        /// insert from Existedcompany.
+        /// insert from existingCompany.
         /// </summary>
         public override void Init(object initData)
         {
             base.Init(initData);
             if (initData is Company)
             {
-                IsNewCreation = false;
+                isNewCreation = false;
                 IsAddressComplementVisible = true;
                 Title = string.Format("{0}", AppResources.Company);
-                Existedcompany = (Company)initData;
+                existingCompany = (Company)initData;
             }
             else
             {
-                IsNewCreation = true;
+                isNewCreation = true;
                 Title = string.Format("{0} {1}", AppResources.New, AppResources.Company);
             }
 

@@ -76,12 +76,12 @@ namespace ZENRERO.ViewModels
                     if (!string.IsNullOrWhiteSpace(Note) && Contact != null)
                     {
                         ToastService.ShowLoading();
-                        var NoteToInsert = new Note
+                        var noteToInsert = new Note
                         {
                             ContactId = Contact.Id,
                             UserId = Settings.UserId,
                             Content = Note,
-                            ContentHasRgpdData = this.IsToggled,
+                            ContentHasRgpdData = IsToggled,
                             Kind = "note",
                             ActivityStreamDate = DateTime.Now,
                             DatabaseInsertAt = DateTime.Now
@@ -91,17 +91,17 @@ namespace ZENRERO.ViewModels
                         if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                         {
                             var user = await StoreManager.UserStore.GetItemAsync(Settings.UserId);
-                            NoteToInsert.UserFirstname = user.Firstname;
-                            NoteToInsert.UserLastname = user.Lastname;
+                            noteToInsert.UserFirstname = user.Firstname;
+                            noteToInsert.UserLastname = user.Lastname;
                         }
-                        var result = await StoreManager.NoteStore.InsertAsync(NoteToInsert, false);
+                        var result = await StoreManager.NoteStore.InsertAsync(noteToInsert, false);
                         ToastService.HideLoading();
                         // The page closes only when the insert succeeds, and the new note is
                         // handed back to the previous page model. Otherwise the page stays open
                         // with the text still in it.
                         if (result)
                         {
-                            await CoreMethods.PopPageModel(NoteToInsert, true, true);
+                            await CoreMethods.PopPageModel(noteToInsert, true, true);
                         }
                     }
                 });

@@ -296,7 +296,7 @@ namespace ZENRERO.ViewModels
                                 UserFirstname = user.Firstname,
                                 UserLastname = user.Lastname,
                                 DoneAt = null,
-                                ContentHasRgpdData = this.IsToggled,
+                                ContentHasRgpdData = IsToggled,
                                 DatabaseInsertAt = DateTime.Now
                             };
                             // Amount is assigned only when set. Otherwise the new opportunity
@@ -340,7 +340,7 @@ namespace ZENRERO.ViewModels
                             }
                             // DoneAt is cleared on every save, both create and update.
                             Opportunity.DoneAt = null;
-                            Opportunity.ContentHasRgpdData = this.IsToggled;
+                            Opportunity.ContentHasRgpdData = IsToggled;
 
                             await StoreManager.OpportunityStore.UpdateAsync(Opportunity);
                         }
@@ -399,9 +399,8 @@ namespace ZENRERO.ViewModels
         public override async void Init(object initData)
         {
             base.Init(initData);
-            var titles = await GetTabs();
             // No steps give no tabs.
-            Tabs = new ObservableCollection<Tab>(titles ?? new List<Tab>());
+            Tabs = new ObservableCollection<Tab>(await GetTabs() ?? new List<Tab>());
             IsContactChoiceDisplayed = true;
             if (initData is Opportunity)
             {
@@ -443,21 +442,21 @@ namespace ZENRERO.ViewModels
         /// </summary>
         async Task<List<Tab>> GetTabs()
         {
-            var opStep = await StoreManager.OpportunityStepStore.GetItemsAsync(false, false);
-            if (opStep != null && opStep.Any())
+            var steps = await StoreManager.OpportunityStepStore.GetItemsAsync(false, false);
+            if (steps != null && steps.Any())
             {
-                opStep = opStep.OrderBy(x => x.DisplayOrder);
-                var titles = new List<Tab>();
-                foreach (var step in opStep)
+                steps = steps.OrderBy(x => x.DisplayOrder);
+                var tabs = new List<Tab>();
+                foreach (var step in steps)
                 {
-                    titles.Add(
+                    tabs.Add(
                         new Tab
                         {
                             OpportunityStepName = step.Name,
                             OpportunityStepId = step.Id
                         });
                 }
-                return titles;
+                return tabs;
             }
             return null;
         }

@@ -110,16 +110,16 @@ namespace ZENRERO.ViewModels
         /// <summary>
         /// Prevents repeated load-more triggers from requesting the same page twice.
         /// </summary>
-        bool Loadingmore = false;
+        bool loadingMore = false;
         public Command LoadMoreCommand
         {
             get
             {
                 return new Command(async () =>
                 {
-                    if (!IsLoadMore || Loadingmore)
+                    if (!IsLoadMore || loadingMore)
                         return;
-                    Loadingmore = true;
+                    loadingMore = true;
                     // Skips as many items as are already shown, so the request continues after the
                     // last one.
                     notificationList = await StoreManager.NotificationStore.GetNextNotificationsByUserId(Notifications.Count, Settings.UserId);
@@ -149,7 +149,7 @@ namespace ZENRERO.ViewModels
                         IsEmpty = !Notifications.Any();
                     }
                     // Reset whether or not a page came back, so later requests can run.
-                    Loadingmore = false;
+                    loadingMore = false;
                     IsLoading = false;
                 });
             }

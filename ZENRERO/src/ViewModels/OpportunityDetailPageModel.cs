@@ -338,7 +338,7 @@ namespace ZENRERO.ViewModels
             // Returned data replaces the opportunity only when one is already shown and the result
             // is an Opportunity; the bound fields are copied again because they do not follow
             // changes to Opportunity.
-            if (Opportunity != null && returnedData as Opportunity != null)
+            if (Opportunity != null && returnedData is Opportunity)
             {
                 Opportunity = (Opportunity)returnedData;
                 Subject = Opportunity.Subject;
@@ -353,10 +353,9 @@ namespace ZENRERO.ViewModels
         {
             base.Init(initData);
 
-            var tabTuple = await GetTabs();
             // No steps give no tabs.
-            Tabs = new ObservableCollection<Tab>(tabTuple ?? new List<Tab>());
-            if (initData as Opportunity != null && (Opportunity)initData != null)
+            Tabs = new ObservableCollection<Tab>(await GetTabs() ?? new List<Tab>());
+            if (initData is Opportunity)
             {
                 Opportunity = (Opportunity)initData;
                 // The view may have appeared before the steps came, so the tab is chosen here too.
@@ -396,12 +395,12 @@ namespace ZENRERO.ViewModels
         /// </summary>
         private async Task<List<Tab>> GetTabs()
         {
-            var oppStep = await StoreManager.OpportunityStepStore.GetItemsAsync();
-            if (oppStep != null && oppStep.Any())
+            var steps = await StoreManager.OpportunityStepStore.GetItemsAsync();
+            if (steps != null && steps.Any())
             {
-                oppStep = oppStep.OrderBy(x => x.DisplayOrder);
+                steps = steps.OrderBy(x => x.DisplayOrder);
                 var tabs = new List<Tab>();
-                foreach (var item in oppStep)
+                foreach (var item in steps)
                 {
                     tabs.Add(new Tab{ OpportunityStepName = item.Name, OpportunityStepId = item.Id });
                 }

@@ -13,7 +13,7 @@ using Xamarin.Forms;
 namespace ZENRERO.Helpers.PopUps
 {
     /// <summary>
-    /// View model for the contact search pop-up; the search filter lives in Filters, and the loaded
+    /// View model for the user search pop-up; the search filter lives in Filters, and the loaded
     /// page and the next-page state live in _users, usersList and IsLoadMore.
     /// </summary>
     public class SearchUserPageModel : BaseViewModel
@@ -199,8 +199,7 @@ namespace ZENRERO.Helpers.PopUps
                         // Only categories with IsSelected are sent, so whether the new name filter
                         // is included depends on the IsSelected value of the category itself,
                         // which CreateSearchEngineFilter never sets.
-                        var result = Filters.Where(x => x.IsSelected).ToList();
-                        await LoadData(result.ToList());
+                        await LoadData(Filters.Where(x => x.IsSelected).ToList());
                     }
                     else
                     {
@@ -242,10 +241,9 @@ namespace ZENRERO.Helpers.PopUps
         }
 
         /// <summary>
-        /// The parameter hides the Filters property inside this method; a null argument means an
-        /// unfiltered load.
+        /// A null argument means an unfiltered load.
         /// </summary>
-        public async Task LoadData(List<FilterCategoryModel> Filters = null)
+        public async Task LoadData(List<FilterCategoryModel> searchFilters = null)
         {
             IsLoading = true;
             // Clearing both collections first leaves the list empty while the request is pending.
@@ -255,7 +253,7 @@ namespace ZENRERO.Helpers.PopUps
 
             long total;
 
-            if (Filters == null)
+            if (searchFilters == null)
             {
                 _users = await StoreManager.UserStore.GetItemsAsync(false, false);
                 // The unfiltered store result is cast to IQueryResultEnumerable to read the
@@ -273,12 +271,12 @@ namespace ZENRERO.Helpers.PopUps
             }
             else
             {
-                var topics = await StoreManager.UserStore.GetItemsWithFiltersAsync(Filters);
+                var filtered = await StoreManager.UserStore.GetItemsWithFiltersAsync(searchFilters);
                 // A null filtered result is shown as no results, with total set to 0.
-                if (topics != null)
+                if (filtered != null)
                 {
-                    _users = topics.results;
-                    total = topics.count;
+                    _users = filtered.results;
+                    total = filtered.count;
                     IsResultAvailable = true;
                     CountText = string.Format("{0} {1}", total, ZENRERO.Resources.AppResources.ResultsContact);
                 }
@@ -298,8 +296,7 @@ namespace ZENRERO.Helpers.PopUps
 
                 // More pages exist while the total exceeds the loaded count; for example, a total
                 // of 45 with 20 loaded gives 25, so IsLoadMore is true.
-                int z = Convert.ToInt32(total) - _users.Count();
-                if (z > 0)
+                if (Convert.ToInt32(total) - _users.Count() > 0)
                 {
                     IsLoadMore = true;
                 }
@@ -320,7 +317,7 @@ namespace ZENRERO.Helpers.PopUps
         }
 
         List<User> usersList;
-        bool Loadingmore;
+        bool loadingMore;
 
         public Command LoadMoreCommand
         {
@@ -328,11 +325,11 @@ namespace ZENRERO.Helpers.PopUps
             {
                 return new Command(async () =>
                 {
-                    // Loadingmore blocks a second request while one is running, because the list
+                    // loadingMore blocks a second request while one is running, because the list
                     // view can fire this command repeatedly while scrolling.
-                    if (IsLoadMore && !Loadingmore)
+                    if (IsLoadMore && !loadingMore)
                     {
-                        Loadingmore = true;
+                        loadingMore = true;
                         long total;
                         // The unfiltered path is taken only when the property list has no
                         // categories; otherwise the selected ones are sent.
@@ -354,12 +351,11 @@ namespace ZENRERO.Helpers.PopUps
                         }
                         else
                         {
-                            var result = Filters.Where(x => x.IsSelected);
-                            var topics = await StoreManager.UserStore.GetNextItemsWithFiltersAsync(Users.Count, result.ToList());
-                            if (topics != null)
+                            var filtered = await StoreManager.UserStore.GetNextItemsWithFiltersAsync(Users.Count, Filters.Where(x => x.IsSelected).ToList());
+                            if (filtered != null)
                             {
-                                _users = topics.results;
-                                total = topics.count;
+                                _users = filtered.results;
+                                total = filtered.count;
                                 IsResultAvailable = true;
                                 CountText = string.Format("{0} {1}", total, ZENRERO.Resources.AppResources.ResultsContact);
                             }
@@ -381,9 +377,7 @@ namespace ZENRERO.Helpers.PopUps
 
                             // The remainder is measured against all loaded items, for example 45 -
                             // 40 = 5 still to load.
-                            int z = Convert.ToInt32(total) - Users.Count();
-
-                            if (z > 0)
+                            if (Convert.ToInt32(total) - Users.Count() > 0)
                             {
                                 IsLoadMore = true;
                             }
@@ -400,7 +394,7 @@ namespace ZENRERO.Helpers.PopUps
                             await CoreMethods.DisplayAlert("Erreur", "Impossibilité de charger les données", "OK");
                         }
                         // Reset here on both branches so a later scroll can request again.
-                        Loadingmore = false;
+                        loadingMore = false;
                     }
                 });
             }

@@ -15,18 +15,18 @@ namespace ZENRERO.Helpers.PopUps
     /// </summary>
     public class SelectTagPageModel : ViewModels.BaseViewModel
     {
-        ObservableCollection<TagListModel> bot;
+        ObservableCollection<TagListModel> itemSource;
 
         public ObservableCollection<TagListModel> ItemSource
         {
-            get { return bot; }
+            get { return itemSource; }
             set
             {
                 // Skips the property-changed notification when the same collection instance is
                 // assigned again.
-                if (Equals(bot, value))
+                if (Equals(itemSource, value))
                     return;
-                bot = value;
+                itemSource = value;
                 RaisePropertyChanged(nameof(ItemSource));
             }
         }
@@ -67,7 +67,7 @@ namespace ZENRERO.Helpers.PopUps
             {
                 return new Command((obj) =>
                 {
-                    ((TagListModel)obj).IsSelected = ((TagListModel)obj).IsSelected ? false : true;
+                    ((TagListModel)obj).IsSelected = !((TagListModel)obj).IsSelected;
                 });
             }
         }
@@ -79,10 +79,10 @@ namespace ZENRERO.Helpers.PopUps
                 return new Command(async () =>
                {
                    // The query is lazy, so Any() and the loop each evaluate it over ItemSource.
-                   var selectedComments = ItemSource.Where(x => x.IsSelected == true);
-                   if (selectedComments != null && selectedComments.Any())
+                   var selectedTags = ItemSource.Where(x => x.IsSelected == true);
+                   if (selectedTags != null && selectedTags.Any())
                    {
-                       foreach (TagListModel item in selectedComments)
+                       foreach (TagListModel item in selectedTags)
                        {
                            // Appends rather than replaces, and each ID keeps a trailing comma:
                            // selecting tags 3 and 7 gives "3,7,".
