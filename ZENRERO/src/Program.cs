@@ -44,20 +44,19 @@ public static class Program
                         stream.Read(data, 0, 8);
 
                         // Both colour words and the index word are read big-endian.
-                        ushort color1 = (ushort)(((data[0] << 8) | data[1]) & 0xFFFF);
-                        ushort color2 = (ushort)(((data[2] << 8) | data[3]) & 0xFFFF);
-                        uint index = (uint)(((data[4] << 24) | (data[5] << 16) | (data[6] << 8) | data[7]) & 4294967295);
+                        ushort color1 = (ushort)((data[0] << 8) | data[1]);
+                        ushort color2 = (ushort)((data[2] << 8) | data[3]);
+                        uint index = (uint)((data[4] << 24) | (data[5] << 16) | (data[6] << 8) | data[7]);
 
                         // Fields expand from 5 or 6 bits by a plain shift, so 31 becomes 248 and
-                        // 63 becomes 252. FromArgb takes the b variables as red, which means the
-                        // top 5 bits of each colour end up in the red channel, e.g. 0xF800 gives
-                        // pure red.
-                        byte r0 = (byte)((color1 & 0x1f) << 3);
+                        // 63 becomes 252. Red is in the top 5 bits and blue in the low 5, e.g.
+                        // 0xF800 gives pure red.
+                        byte b0 = (byte)((color1 & 0x1f) << 3);
                         byte g0 = (byte)(((color1 >> 5) & 0x3f) << 2);
-                        byte b0 = (byte)(((color1 >> 11) & 0x1f) << 3);
-                        byte r1 = (byte)((color2 & 0x1f) << 3);
+                        byte r0 = (byte)(((color1 >> 11) & 0x1f) << 3);
+                        byte b1 = (byte)((color2 & 0x1f) << 3);
                         byte g1 = (byte)(((color2 >> 5) & 0x3f) << 2);
-                        byte b1 = (byte)(((color2 >> 11) & 0x1f) << 3);
+                        byte r1 = (byte)(((color2 >> 11) & 0x1f) << 3);
 
                         // Both loops count down while the index is consumed from its low bits, so
                         // pixel (3,3) uses bits 0-1 and pixel (0,0) uses the top two bits of the
@@ -71,7 +70,7 @@ public static class Program
 
                                 // A clipped pixel still shifts out its two index bits before it is
                                 // skipped, so the remaining pixels of the block read their own bits.
-                                uint pixelDXT1 = 0x3 & index;
+                                uint colorIndex = 0x3 & index;
                                 index >>= 2;
                                 if (finalX >= width || finalY >= height)
                                 {
@@ -79,13 +78,13 @@ public static class Program
                                 }
                                 System.Drawing.Color pixelColor;
 
-                                switch (pixelDXT1)
+                                switch (colorIndex)
                                 {
                                     case 0:
-                                        pixelColor = System.Drawing.Color.FromArgb(0xFF, b0, g0, r0);
+                                        pixelColor = System.Drawing.Color.FromArgb(0xFF, r0, g0, b0);
                                         break;
                                     case 1:
-                                        pixelColor = System.Drawing.Color.FromArgb(0xFF, b1, g1, r1);
+                                        pixelColor = System.Drawing.Color.FromArgb(0xFF, r1, g1, b1);
                                         break;
                                     case 2:
                                         // Comparing the raw 16-bit values picks the mode: four
@@ -93,17 +92,17 @@ public static class Program
                                         // three colours with a midpoint.
                                         if (color1 > color2)
                                         {
-                                            pixelColor = System.Drawing.Color.FromArgb(0xFF, (byte)((b0 * 2 + b1) / 3), (byte)((g0 * 2 + g1) / 3), (byte)((r0 * 2 + r1) / 3));
+                                            pixelColor = System.Drawing.Color.FromArgb(0xFF, (byte)((r0 * 2 + r1) / 3), (byte)((g0 * 2 + g1) / 3), (byte)((b0 * 2 + b1) / 3));
                                         }
                                         else
                                         {
-                                            pixelColor = System.Drawing.Color.FromArgb(0xFF, (byte)((b0 + b1) / 2), (byte)((g0 + g1) / 2), (byte)((r0 + r1) / 2));
+                                            pixelColor = System.Drawing.Color.FromArgb(0xFF, (byte)((r0 + r1) / 2), (byte)((g0 + g1) / 2), (byte)((b0 + b1) / 2));
                                         }
                                         break;
                                     case 3:
                                         if (color1 > color2)
                                         {
-                                            pixelColor = System.Drawing.Color.FromArgb(0xFF, (byte)((1 * b0 + 2 * b1) / 3), (byte)((1 * g0 + 2 * g1) / 3), (byte)((1 * r0 + 2 * r1) / 3));
+                                            pixelColor = System.Drawing.Color.FromArgb(0xFF, (byte)((r0 + 2 * r1) / 3), (byte)((g0 + 2 * g1) / 3), (byte)((b0 + 2 * b1) / 3));
                                         }
                                         else
                                         {
