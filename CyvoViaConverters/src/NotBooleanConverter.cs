@@ -5,7 +5,7 @@ namespace CyvoVia.Converters
 {
     public sealed class NotBooleanConverter: CyvoVia.Interfaces.IValueConverter
     {
-        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo language)
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             bool ret = false;
             // Null or non-bool input counts as false, so it converts to true.
@@ -16,10 +16,10 @@ namespace CyvoVia.Converters
             return !ret;
         }
 
-        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo language)
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // Negation undoes itself, so converting back repeats the forward conversion.
-            return Convert(value, targetType, parameter, language);
+            return Convert(value, targetType, parameter, culture);
         }
     }
 }

@@ -64,8 +64,7 @@ namespace ZENRERO
             else
             {
                  Device.BeginInvokeOnMainThread(() => {
-                     var mainPageTemp = TabNavigator.GenerateTabPage();
-                     MainPage = mainPageTemp;
+                     MainPage = TabNavigator.GenerateTabPage();
                  });
 
                 ToastService = new ToastService();

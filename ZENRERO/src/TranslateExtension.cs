@@ -25,9 +25,7 @@ namespace ZENRERO {
             ResourceManager resmgr = new ResourceManager (ResourceId, typeof (TranslateExtension).GetTypeInfo ().Assembly);
 
             // Looks up the key for the current UI culture; an unknown key gives null.
-            var translation = resmgr.GetString (Text, CultureInfo.CurrentUICulture);
-
-            return translation;
+            return resmgr.GetString (Text, CultureInfo.CurrentUICulture);
         }
     }
 }

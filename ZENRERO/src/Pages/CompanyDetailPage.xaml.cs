@@ -32,7 +32,7 @@ namespace ZENRERO.Pages
             // Loads more only when the first group's count is a multiple of 50, suggesting a full
             // page, and its last contact scrolls into view.
             if (BindingContext is CompanyDetailPageModel)
-                if (((CompanyDetailPageModel)BindingContext).Contacts?.First().Count % 50 == 0 && (object)(e.Item as Contact) == ((CompanyDetailPageModel)BindingContext).Contacts?.First().LastOrDefault())
+                if (((CompanyDetailPageModel)BindingContext).Contacts?.First().Count % 50 == 0 && (e.Item as Contact) == ((CompanyDetailPageModel)BindingContext).Contacts?.First().LastOrDefault())
                     ((CompanyDetailPageModel)BindingContext).LoadMoreCommand.Execute(null);
         }
     }

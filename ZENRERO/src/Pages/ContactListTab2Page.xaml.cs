@@ -25,7 +25,7 @@ namespace ZENRERO.Pages
             }
         }
 
-        void SearchPlace_TextChanged(object sender, TextChangedEventArgs e)
+        void Search_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Swapping in a fresh source and cancelling the old one stops the pending delay, so
             // only the text left unchanged for 500 ms is searched; typing "a", "ab", "abc" quickly
@@ -49,10 +49,10 @@ namespace ZENRERO.Pages
             listview.SelectedItem = null;
         }
 
-        void Handle_ItemTapped_1(object sender, ItemTappedEventArgs e)
+        void HandleCompanies_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             (this.BindingContext as ContactListTab2PageModel).CompanySelectedCommand.Execute(e.Item);
-            listview_Company.SelectedItem = null;
+            companiesListView.SelectedItem = null;
         }
 
         async void Handle_ValueChanged(object sender, SegmentedControl.FormsPlugin.Abstractions.ValueChangedEventArgs e)
@@ -60,16 +60,16 @@ namespace ZENRERO.Pages
             // Segment 0 is contacts; any other value shows companies.
             if (e.NewValue == 0)
             {
-                lt.IsVisible = true;
-                ltCompany.IsVisible = false;
+                contactsLayout.IsVisible = true;
+                companiesLayout.IsVisible = false;
             }
             else
             {
-                lt.IsVisible = false;
-                ltCompany.IsVisible = true;
+                contactsLayout.IsVisible = false;
+                companiesLayout.IsVisible = true;
             }
 
-            await (this.BindingContext as ContactListTab2PageModel).TabSelectedChanged((int)e.NewValue);
+            await (this.BindingContext as ContactListTab2PageModel).TabSelectedChanged(e.NewValue);
         }
 
 

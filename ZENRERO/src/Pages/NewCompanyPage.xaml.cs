@@ -49,10 +49,10 @@ namespace ZENRERO.Pages
         {
             // The selection is cleared afterwards so that tapping the same place again raises a
             // new pick.
-            var ItemName = ((ListView)sender).SelectedItem;
-            if (ItemName != null)
+            var selectedPlace = ((ListView)sender).SelectedItem;
+            if (selectedPlace != null)
             {
-                (BindingContext as NewCompanyPageModel)?.PickPlaceCommand.Execute(ItemName);
+                (BindingContext as NewCompanyPageModel)?.PickPlaceCommand.Execute(selectedPlace);
             }
             ((ListView)sender).SelectedItem = null;
         }

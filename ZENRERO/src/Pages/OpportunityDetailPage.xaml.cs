@@ -15,7 +15,6 @@ namespace ZENRERO.Pages
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            base.OnAppearing();
 
 			var segControl = new SegmentedControl.FormsPlugin.Abstractions.SegmentedControl()
             {

@@ -22,7 +22,7 @@ namespace ZENRERO.Helpers.PopUps
             InitializeComponent();
         }
 
-        void SearchPlace_TextChanged(object sender, TextChangedEventArgs e)
+        void Search_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Swap in a fresh token source and cancel the old one, so a pending search from the
             // previous keystroke never runs.

@@ -17,7 +17,7 @@ namespace ZENRERO.Helpers.PopUps {
             InitializeComponent ();
         }
         CancellationTokenSource throttleCts = new CancellationTokenSource ();
-        void SearchPlace_TextChanged (object sender, TextChangedEventArgs e) {
+        void Search_TextChanged (object sender, TextChangedEventArgs e) {
             // Swapping in a fresh token and cancelling the old one drops any pending search, so
             // only text left unchanged for 500 ms is searched.
             Interlocked.Exchange (ref this.throttleCts, new CancellationTokenSource ()).Cancel ();
@@ -33,8 +33,7 @@ namespace ZENRERO.Helpers.PopUps {
 
         }
         void PerformSearch (string FilterString) {
-            var viewmodel = (this.BindingContext as SearchUserPageModel);
-            viewmodel?.SearchCommand.Execute (FilterString);
+            (BindingContext as SearchUserPageModel)?.SearchCommand.Execute (FilterString);
         }
 
         void Handle_ItemAppearing (object sender, ItemVisibilityEventArgs e) {

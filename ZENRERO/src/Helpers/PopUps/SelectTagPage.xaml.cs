@@ -21,9 +21,7 @@ namespace ZENRERO.Helpers.PopUps {
         /// BindingContext must be a SelectTagPageModel, else this throws.
         /// </summary>
         private void Handle_ItemTapped(object sender, Xamarin.Forms.ItemTappedEventArgs e) {
-            var tag = e.Item;
-
-            (BindingContext as SelectTagPageModel).ItemTappedCommand.Execute(tag);
+            (BindingContext as SelectTagPageModel).ItemTappedCommand.Execute(e.Item);
         }
     }
 }

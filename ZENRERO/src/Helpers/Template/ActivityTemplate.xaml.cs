@@ -13,7 +13,7 @@ namespace ZENRERO.Helpers.Template
         /// and delete commands through BaseContext because the cell's own BindingContext is the
         /// list item.
         /// </summary>
-        public static readonly BindableProperty BaseContextProperty = BindableProperty.Create(nameof(BaseContext), typeof(object), typeof(ActivityTemplate), null, BindingMode.OneWay, null, new BindableProperty.BindingPropertyChangedDelegate(OnParentContextPropertyChanged));
+        public static readonly BindableProperty BaseContextProperty = BindableProperty.Create(nameof(BaseContext), typeof(object), typeof(ActivityTemplate), null, BindingMode.OneWay, null, OnParentContextPropertyChanged);
 
         public object BaseContext
         {

@@ -38,11 +38,10 @@ namespace ZENRERO.Helpers.Template
             // Null values are ignored, so BaseContext keeps its last non-null value.
             if (
                 newValue != oldValue
-                 && newValue != null        //new value not null 
+                 && newValue != null
                 )
             {
-                var view = bindable as OpportunitiesTemplate;
-                view.BaseContext = newValue;
+                (bindable as OpportunitiesTemplate).BaseContext = newValue;
             }
         }
 
